@@ -989,7 +989,7 @@ namespace ArchiveViewer
 
             for (int i = 0; i < printSettingStruct.UserProtocolElementList.Count; i++)
             {
-                if (printSettingStruct.UserProtocolElementList[i].ElementType == UserFieldType.Field)
+                if (printSettingStruct.UserProtocolElementList[i].ElementType == Print.ElementType.Rectangle)
                 {
                     userFieldsCount++;
                 }
