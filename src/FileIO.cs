@@ -245,8 +245,8 @@ namespace ArchiveViewer
             pList[49 + pktElemCount] = applicationSettingStruct.MaximizeFlag.ToString(CultureInfo.InvariantCulture);
             pList[50 + pktElemCount] = applicationSettingStruct.PrintFormLocationX.ToString(CultureInfo.InvariantCulture);
             pList[51 + pktElemCount] = applicationSettingStruct.PrintFormLocationY.ToString(CultureInfo.InvariantCulture);
-            pList[52 + pktElemCount] = applicationSettingStruct.PreviewFormLocationX.ToString(CultureInfo.InvariantCulture);
-            pList[53 + pktElemCount] = applicationSettingStruct.PreviewFormLocationY.ToString(CultureInfo.InvariantCulture);
+            pList[52 + pktElemCount] = applicationSettingStruct.PreviewPrintFormLocationX.ToString(CultureInfo.InvariantCulture);
+            pList[53 + pktElemCount] = applicationSettingStruct.PreviewPrintFormLocationY.ToString(CultureInfo.InvariantCulture);
             pList[54 + pktElemCount] = applicationSettingStruct.UserElementsFormLocationX.ToString(CultureInfo.InvariantCulture);
             pList[55 + pktElemCount] = applicationSettingStruct.UserElementsFormLocationY.ToString(CultureInfo.InvariantCulture);
             pList[56 + pktElemCount] = applicationSettingStruct.FindFormLocationX.ToString(CultureInfo.InvariantCulture);
@@ -479,8 +479,8 @@ namespace ArchiveViewer
                 applicationSettingStruct.MaximizeFlag = Byte.Parse(pList[49 + pktElemCount], CultureInfo.InvariantCulture);
                 applicationSettingStruct.PrintFormLocationX = Int32.Parse(pList[50 + pktElemCount], CultureInfo.InvariantCulture);
                 applicationSettingStruct.PrintFormLocationY = Int32.Parse(pList[51 + pktElemCount], CultureInfo.InvariantCulture);
-                applicationSettingStruct.PreviewFormLocationX = Int32.Parse(pList[52 + pktElemCount], CultureInfo.InvariantCulture);
-                applicationSettingStruct.PreviewFormLocationY = Int32.Parse(pList[53 + pktElemCount], CultureInfo.InvariantCulture);
+                applicationSettingStruct.PreviewPrintFormLocationX = Int32.Parse(pList[52 + pktElemCount], CultureInfo.InvariantCulture);
+                applicationSettingStruct.PreviewPrintFormLocationY = Int32.Parse(pList[53 + pktElemCount], CultureInfo.InvariantCulture);
                 applicationSettingStruct.UserElementsFormLocationX = Int32.Parse(pList[54 + pktElemCount], CultureInfo.InvariantCulture);
                 applicationSettingStruct.UserElementsFormLocationY = Int32.Parse(pList[55 + pktElemCount], CultureInfo.InvariantCulture);
                 applicationSettingStruct.FindFormLocationX = Int32.Parse(pList[56 + pktElemCount], CultureInfo.InvariantCulture);

@@ -878,7 +878,7 @@ namespace ArchiveViewer {
 						try {
 							Byte channelEnabled;
 							lock (Main.lockChartArchiveParametrs) {
-							channelEnabled = Main.channelEnabled[Main.archiveStruct.ChannelStructs[findParametrsStruct.FindValueResultChannelIndex].ChannelNumber];
+							channelEnabled = Main.channelEnabled[Main.archiveStruct.ChannelStructs[findParametrsStruct.FindEventResultChannelIndex].ChannelNumber];
 							}
 							DateTime dt = Main.archiveStruct.DateTime[findParametrsStruct.FindEventResultOffset];
 							if (dt >= viewXMin && dt <= viewXMax &&

@@ -867,7 +867,7 @@ namespace ArchiveViewer
 			Form1.SelfRef.BeginInvoke(new Interface.LabelTextDelegate(Interface.LabelTextInterface), Form1.SelfRef, Form1.SelfRef.label3, label3Text).AsyncWaitHandle.WaitOne(Interface.asyncTimeWait);
 			Form1.SelfRef.BeginInvoke(new Interface.LabelTextDelegate(Interface.LabelTextInterface), Form1.SelfRef, Form1.SelfRef.label4, archiveStruct.FilePath).AsyncWaitHandle.WaitOne(Interface.asyncTimeWait);
 			Form1.SelfRef.BeginInvoke(new Interface.ArchiveInfoDelegate(Interface.ArchiveInfoInterface)).AsyncWaitHandle.WaitOne(Interface.asyncTimeWait);
-			Form1.SelfRef.BeginInvoke(new Interface.StartWorkWithArchiveDelegate(Interface.StartWorkWithArchiveInterface), drawArchiveStruct.viewXMin, drawArchiveStruct.xMin, drawArchiveStruct.viewXMax, drawArchiveStruct.xMax).AsyncWaitHandle.WaitOne(Interface.asyncTimeWait);
+			Form1.SelfRef.BeginInvoke(new Interface.StartWorkWithArchiveDelegate(Interface.StartWorkWithArchiveInterface), drawArchiveStruct.xMin, drawArchiveStruct.xMax, drawArchiveStruct.viewXMin, drawArchiveStruct.viewXMax).AsyncWaitHandle.WaitOne(Interface.asyncTimeWait);
 
 			while (true)
 			{
@@ -2530,7 +2530,7 @@ namespace ArchiveViewer
 
 			for (int i = fileName.Length - 1; i >= 0; i--)
 			{
-				if (fileName[i] == '\\')
+				if (fileName[i] == '\\' || fileName[i] == System.IO.Path.DirectorySeparatorChar)
 				{
 					for (int j = 0; j < i + 1; j++)
 					{
