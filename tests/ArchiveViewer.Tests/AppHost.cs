@@ -127,6 +127,28 @@ namespace ArchiveViewer.Tests
             Assert.True(Interface.waitScreenThreadClose.WaitOne(TimeSpan.FromSeconds(10)), "the wait screen did not close");
         }
 
+        /// <summary>
+        /// Opens an archive as Form1 does and returns the preview form's error list; the preview stays open
+        /// </summary>
+        public static List<string> OpenArchive(string path)
+        {
+            Start();
+            FileIO.readArchiveThreadExit.Reset();
+            Run(FileIO.ReadArchiveThread, path, FileIO.readArchiveThreadClose);
+            WaitFor(() => Form2.SelfRef != null && Form2.SelfRef.Visible && Preview.filePath == path, "the preview");
+            return OnUi(() => Form2.SelfRef.listBox1.Items.Cast<string>().ToList());
+        }
+
+        /// <summary>
+        /// Opens an archive and charts the block chosen in the preview, as the user does
+        /// </summary>
+        public static void Chart(string path)
+        {
+            OpenArchive(path);
+            Click(Form2.SelfRef, "Построить график");
+            WaitFor(() => !Form2.SelfRef.Visible && Form1.SelfRef.dataGridView2.Rows.Count > 0 && Form1.SelfRef.toolStripButton1.Enabled, "the chart");
+        }
+
         public static string TempFile(string name)
         {
             string dir = Path.Combine(Path.GetTempPath(), "av-tests");
