@@ -1137,6 +1137,7 @@ namespace ArchiveViewer
             catch
             {
                 Interface.waitScreenThreadExit.Set();
+                Interface.waitScreenThreadClose.WaitOne(TimeSpan.FromMinutes(1));
                 Interface.MessageBoxFunc(Form1.SelfRef, "Ошибка чтения файла архива", "Внимание");
                 readArchiveThreadClose.Set();
                 return;
@@ -1403,6 +1404,7 @@ namespace ArchiveViewer
             catch
             {
                 Interface.waitScreenThreadExit.Set();
+                Interface.waitScreenThreadClose.WaitOne(TimeSpan.FromMinutes(1));
                 Interface.MessageBoxFunc(Form1.SelfRef, "Ошибка экспорта архива", "Внимание");
                 exportArchiveCSVThreadClose.Set();
                 return;
@@ -1440,7 +1442,7 @@ namespace ArchiveViewer
             strArr[5] = "---- ПАРАМЕТРЫ КАНАЛОВ ----";
             for (byte i = 0; i < Main.archiveStruct.ChannelCount; i++)
             {
-                strArr[6 + 6 * i] = "---- Канал " + Main.archiveStruct.ChannelStructs[i].ChannelNumber.ToString(CultureInfo.InvariantCulture);
+                strArr[6 + 6 * i] = "---- Канал " + (Main.archiveStruct.ChannelStructs[i].ChannelNumber + 1).ToString(CultureInfo.InvariantCulture);
                 strArr[7 + 6 * i] = "Тип ПД:            ";
                 switch (Main.archiveStruct.ChannelStructs[i].TypePD)
                 {
@@ -1542,6 +1544,7 @@ namespace ArchiveViewer
             catch
             {
                 Interface.waitScreenThreadExit.Set();
+                Interface.waitScreenThreadClose.WaitOne(TimeSpan.FromMinutes(1));
                 Interface.MessageBoxFunc(Form1.SelfRef, "Ошибка сохранения сводки архива", "Внимание");
                 saveArchiveInfoThreadClose.Set();
             }
