@@ -116,16 +116,20 @@ namespace ArchiveViewer
         /// <returns>0 - список получен, 1 - ошибка</returns>
         public static int GetPrinterList(out string[] printerName)
         {
+            List<string> names = new List<string>();
             try
             {
-                printerName = new string[PrinterSettings.InstalledPrinters.Count];
-                PrinterSettings.InstalledPrinters.CopyTo(printerName, 0);
+                foreach (string name in PrinterSettings.InstalledPrinters)
+                {
+                    names.Add(name);
+                }
             }
             catch
             {
                 printerName = new string[0];
                 return 1;
             }
+            printerName = names.ToArray();
             return 0;
         }
 
@@ -168,8 +172,8 @@ namespace ArchiveViewer
                 return 1;
             }
             byte monochrome = appSetting.MonochromeModeEnabled;
-            Font font = new Font(FontFamily.GenericSansSerif, 9f);
-            Font titleFont = new Font(FontFamily.GenericSansSerif, 12f, FontStyle.Bold);
+            Font font = new Font(FontFamily.GenericSansSerif, 9f * PAGE_DPI / 72, GraphicsUnit.Pixel);
+            Font titleFont = new Font(FontFamily.GenericSansSerif, 12f * PAGE_DPI / 72, FontStyle.Bold, GraphicsUnit.Pixel);
             Brush black = Brushes.Black;
             g.Clear(Color.White);
             g.SmoothingMode = SmoothingMode.AntiAlias;
@@ -225,9 +229,11 @@ namespace ArchiveViewer
                 int y = chart.Bottom - chart.Height * i / 10;
                 g.DrawLine(gridPen, x, chart.Y, x, chart.Bottom);
                 g.DrawLine(gridPen, chart.X, y, chart.Right, y);
-                string date = pStruct.viewXMin.AddSeconds(seconds / 10 * i).ToString("dd.MM.yy\nHH:mm:ss", CultureInfo.InvariantCulture);
-                float dateWidth = g.MeasureString(date, font).Width;
-                g.DrawString(date, font, black, x - dateWidth / 2, chart.Bottom + 8);
+                if (i % 2 == 0)
+                {
+                    string date = pStruct.viewXMin.AddSeconds(seconds / 10 * i).ToString("dd.MM.yy\nHH:mm:ss", CultureInfo.InvariantCulture);
+                    g.DrawString(date, font, black, x - g.MeasureString(date, font).Width / 2, chart.Bottom + 8);
+                }
                 double value = (pStruct.viewYMin + yRange / 10 * i) * (pStruct.axisMaxValue - pStruct.axisMinValue) + pStruct.axisMinValue;
                 string valueText = value.ToString("F3", CultureInfo.InvariantCulture);
                 SizeF valueSize = g.MeasureString(valueText, font);

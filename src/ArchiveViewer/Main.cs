@@ -1446,7 +1446,7 @@ namespace ArchiveViewer
 							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
 						} 
 					}
-					Form6.SelfRef.printDocument1.PrinterSettings.PrinterName = applicationSettingStructInternal.CurrentPrinter;
+					Form6.SelfRef.printDocument1.PrinterSettings.PrinterName = Print.printerSettings.PrinterName;
 					Form6.SelfRef.printDocument1.DocumentName = "print_" + archiveStruct.FileName;
 
 					if (applicationSettingStructInternal.ScaleMode == 0)

@@ -422,6 +422,7 @@ namespace ArchiveViewer
                 lock (Main.lockApplicationSetting)
                 {
                     Main.applicationSettingStruct.CurrentPrinter = comboBox1.Text;
+                    Print.printerSettings.PrinterName = comboBox1.Text;
                     applicationSettingStruct = Main.applicationSettingStruct;
                 }
                 
