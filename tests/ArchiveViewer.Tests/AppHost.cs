@@ -59,7 +59,7 @@ namespace ArchiveViewer.Tests
             DateTime stop = DateTime.Now.AddSeconds(seconds);
             while (!OnUi(condition))
             {
-                Assert.True(DateTime.Now < stop, "timed out waiting for " + what);
+                Assert.True(DateTime.Now < stop, "timed out waiting for " + what + " " + OnUi(() => string.Join("|", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + ":" + f.Text + ":" + f.Visible))));
                 Thread.Sleep(100);
             }
         }
