@@ -1309,7 +1309,7 @@ namespace ArchiveViewer {
 								}
 								enableXZoomIn = 1;
 							}
-							else if ((Int32)(xMax - xMin).TotalSeconds > CHARTAREA_MIN_WIDTH * Main.archiveStruct.Interval && yMax - yMin >= 0.1f) {
+							else if ((Int32)(xMax - xMin).TotalSeconds > CHARTAREA_MIN_WIDTH * Main.archiveStruct.Interval) {
 								lock (Main.lockChartArchiveParametrs) {
 									Main.newXMax = xMax;
 									Main.newXMin = xMin;

@@ -782,13 +782,13 @@ namespace ArchiveViewer
                 if (cursorDateTimeValue[1] >= cursorDateTimeValue[0])
                 {
                     timeSpan = cursorDateTimeValue[1] - cursorDateTimeValue[0];
-                    Form4.SelfRef.valueDateTimeTextBox[2].Text = timeSpan.Hours.ToString("00", CultureInfo.InvariantCulture) + ":" +
+                    Form4.SelfRef.valueDateTimeTextBox[2].Text = ((int)timeSpan.TotalHours).ToString("00", CultureInfo.InvariantCulture) + ":" +
                         timeSpan.Minutes.ToString("00", CultureInfo.InvariantCulture) + ":" + timeSpan.Seconds.ToString("00", CultureInfo.InvariantCulture);
                 }
                 else
                 {
                     timeSpan = cursorDateTimeValue[0] - cursorDateTimeValue[1];
-                    Form4.SelfRef.valueDateTimeTextBox[2].Text = "-" + timeSpan.Hours.ToString("00", CultureInfo.InvariantCulture) + ":" +
+                    Form4.SelfRef.valueDateTimeTextBox[2].Text = "-" + ((int)timeSpan.TotalHours).ToString("00", CultureInfo.InvariantCulture) + ":" +
                         timeSpan.Minutes.ToString("00", CultureInfo.InvariantCulture) + ":" + timeSpan.Seconds.ToString("00", CultureInfo.InvariantCulture);
                 }
 
@@ -802,9 +802,10 @@ namespace ArchiveViewer
                             {
                                 byte ChannelNumber = cursorData[1].ChannelNumber[i];
                                 float value = cursorData[1].Value[i] - cursorData[0].Value[j];
-                                double derivative = value / timeSpan.TotalSeconds;
+                                double derivative = value / (cursorDateTimeValue[1] - cursorDateTimeValue[0]).TotalSeconds;
                                 Form4.SelfRef.substractTextBox[ChannelNumber].Text = value.ToString("F3", CultureInfo.InvariantCulture);
-                                Form4.SelfRef.derivativeTextBox[ChannelNumber].Text = derivative.ToString("F3", CultureInfo.InvariantCulture);
+                                if (timeSpan.Ticks != 0)
+                                    Form4.SelfRef.derivativeTextBox[ChannelNumber].Text = derivative.ToString("F3", CultureInfo.InvariantCulture);
                                 break;
                             }
                         }

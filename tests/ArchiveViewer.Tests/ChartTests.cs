@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using ArchiveViewer;
@@ -42,6 +43,24 @@ namespace ArchiveViewer.Tests
             Assert.Equal(1f, Main.currentYMax);
             Assert.Empty(Main.zoomHistoryList);
             Assert.False(AppHost.OnUi(() => Form1.SelfRef.toolStripButton8.Enabled || Form1.SelfRef.toolStripButton12.Enabled));
+
+            // a zoom rectangle wide in time and shallow in value keeps its time span, and "+" stays on
+            Rectangle area = Graph.chartAreaRectangle;
+            AppHost.OnUi(delegate
+            {
+                Form1.SelfRef.toolStripButton5.PerformClick();
+                Graph.graphChart_MouseDown(null, new MouseEventArgs(MouseButtons.Left, 1, area.X + area.Width / 4, area.Y + 20, 0));
+                Graph.graphChart_MouseMove(null, new MouseEventArgs(MouseButtons.Left, 1, area.X + area.Width * 3 / 4, area.Y + 25, 0));
+                Graph.graphChart_MouseUp(null, new MouseEventArgs(MouseButtons.Left, 1, area.X + area.Width * 3 / 4, area.Y + 25, 0));
+            });
+            AppHost.WaitFor(() => Main.currentXMin != first, "the rectangle zoom");
+            Assert.InRange((Main.currentXMax - Main.currentXMin).TotalSeconds, 1400, 1600);
+            Assert.True(AppHost.OnUi(() => Form1.SelfRef.toolStripButton7.Enabled));
+            AppHost.OnUi(delegate
+            {
+                Form1.SelfRef.toolStripButton12.PerformClick();
+                Form1.SelfRef.toolStripButton1.PerformClick();
+            });
 
             Main.ChannelCursorData[] cursorData;
             Main.CursorIntervalData intervalData;
@@ -96,6 +115,22 @@ namespace ArchiveViewer.Tests
             Assert.Equal(new[] { t[1], t[3] }, moved);
             Assert.Equal(40f, data[0].Value[0]);
             Assert.Equal("потеря связи", data[1].Description[0]);
+
+            // the cursors' window: the second cursor before the first, over a day apart, at one time
+            AppHost.Start();
+            Main.CursorValue(new[] { t[4], t[1] }, enabled, out data, out interval, out moved);
+            string[] shown = AppHost.OnUi(delegate
+            {
+                Form4 form = new Form4(data, moved, interval);
+                List<string> texts = new List<string> { form.valueDateTimeTextBox[2].Text, form.substractTextBox[0].Text, form.derivativeTextBox[0].Text };
+                Interface.CursorDataInterface(data, new[] { t[0], t[0].AddDays(2).AddSeconds(3) }, interval);
+                texts.Add(form.valueDateTimeTextBox[2].Text);
+                Interface.CursorDataInterface(data, new[] { t[1], t[1] }, interval);
+                texts.Add(form.derivativeTextBox[0].Text);
+                form.Dispose();
+                return texts.ToArray();
+            });
+            Assert.Equal(new[] { "-00:00:03", "-10.000", "3.333", "48:00:03", "" }, shown);
             Main.CursorValue(new[] { t[0].AddSeconds(-5), t[4] }, new byte[24], out data, out interval, out moved);
             Assert.Equal(new[] { "пустота", "выключен" }, data.Select(d => d.Description[0]).ToArray());
         }
