@@ -655,19 +655,10 @@ namespace ArchiveViewer
 		{																		// выполняет отрисовку архива при зуме, прокрутке графика и при изменении каналов (и реквизитов каналов)
 			drawEventThreadClose.Reset();
 
+			lock (Graph.lockChart)
 			{
-				object  lock_ = Graph.lockChart;
-				bool __lockWasTaken = false;
-				try
-				{
-					System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-					Graph.chartRectangle = new System.Drawing.Rectangle(0, 0, Form1.SelfRef.pictureBox1.Width, Form1.SelfRef.pictureBox1.Height);
-					Graph.chartAreaRectangle = new System.Drawing.Rectangle(100, 15, Graph.chartRectangle.Width - 125, Graph.chartRectangle.Height - 80);
-				}
-				finally
-				{
-					if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-				} 
+				Graph.chartRectangle = new System.Drawing.Rectangle(0, 0, Form1.SelfRef.pictureBox1.Width, Form1.SelfRef.pictureBox1.Height);
+				Graph.chartAreaRectangle = new System.Drawing.Rectangle(100, 15, Graph.chartRectangle.Width - 125, Graph.chartRectangle.Height - 80);
 			}
 
 			double currentXSeconds;
@@ -684,94 +675,67 @@ namespace ArchiveViewer
 
 			#region Кэширование параметров архива
 
+			lock (lockChartArchiveParametrs)
 			{
-				object  lock_ = lockChartArchiveParametrs;
-				bool __lockWasTaken = false;
-				try
+				currentXMin = drawStruct.StartDateTime;
+				currentXMax = drawStruct.StopDateTime;
+				TimeSpan span = currentXMax - currentXMin;
+				currentXSeconds = span.TotalSeconds;
+
+				scrollStepSeconds = (int)(Math.Ceiling(currentXSeconds / 10f));
+				scrollStepValue = 0.1f;
+
+				channelEnabled = new byte[24];
+				setpointEnabled = new byte[24][];
+				for (byte channelNumber = 0; channelNumber < 24; channelNumber++)
 				{
-					System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-					currentXMin = drawStruct.StartDateTime;
-					currentXMax = drawStruct.StopDateTime;
-					TimeSpan span = currentXMax - currentXMin;
-					currentXSeconds = span.TotalSeconds;
-
-					scrollStepSeconds = (int)(Math.Ceiling(currentXSeconds / 10f));
-					scrollStepValue = 0.1f;
-
-					channelEnabled = new byte[24];
-					setpointEnabled = new byte[24][];
-					for (byte channelNumber = 0; channelNumber < 24; channelNumber++)
+					channelEnabled[channelNumber] = 0;
+					setpointEnabled[channelNumber] = new byte[4];
+					for (byte setpointIndex = 0; setpointIndex < 4; setpointIndex++)
 					{
-						channelEnabled[channelNumber] = 0;
-						setpointEnabled[channelNumber] = new byte[4];
-						for (byte setpointIndex = 0; setpointIndex < 4; setpointIndex++)
-						{
-							setpointEnabled[channelNumber][setpointIndex] = 0;
-						}
+						setpointEnabled[channelNumber][setpointIndex] = 0;
 					}
-
-					for (byte channelIndex = 0; channelIndex < archiveStruct.ChannelCount; channelIndex++)
-					{
-						channelEnabled[archiveStruct.ChannelStructs[channelIndex].ChannelNumber] = 1;
-						for (byte setpointIndex = 0; setpointIndex < 4; setpointIndex++)
-						{
-							setpointEnabled[archiveStruct.ChannelStructs[channelIndex].ChannelNumber][setpointIndex] = archiveStruct.ChannelStructs[channelIndex].SetpointEnabled[setpointIndex];
-						}
-					}
-
-					archiveMode = drawArchiveStruct.archiveMode = 0;
 				}
-				finally
+
+				for (byte channelIndex = 0; channelIndex < archiveStruct.ChannelCount; channelIndex++)
 				{
-					if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-				} 
+					channelEnabled[archiveStruct.ChannelStructs[channelIndex].ChannelNumber] = 1;
+					for (byte setpointIndex = 0; setpointIndex < 4; setpointIndex++)
+					{
+						setpointEnabled[archiveStruct.ChannelStructs[channelIndex].ChannelNumber][setpointIndex] = archiveStruct.ChannelStructs[channelIndex].SetpointEnabled[setpointIndex];
+					}
+				}
+
+				archiveMode = drawArchiveStruct.archiveMode = 0;
 			}
 
+			lock (lockFindParametrs)
 			{
-				object  lock_ = lockFindParametrs;
-				bool __lockWasTaken = false;
-				try
-				{
-					System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-					findParametrsStruct = new FindParametrsStruct();
-					findParametrsStruct.Day = (byte)archiveStruct.DateTime[0].Day;
-					findParametrsStruct.Month = (byte)archiveStruct.DateTime[0].Month;
-					findParametrsStruct.Year = archiveStruct.DateTime[0].Year;
-					findParametrsStruct.Hour = (byte)archiveStruct.DateTime[0].Hour;
-					findParametrsStruct.Minute = (byte)archiveStruct.DateTime[0].Minute;
-					findParametrsStruct.Second = (byte)archiveStruct.DateTime[0].Second;
-					findParametrsStruct.FindValueChannelIndex = 0;
-					findParametrsStruct.Value = 0.0f;
-					findParametrsStruct.Deviation = 0.0f;
-					findParametrsStruct.SuccessFindFlag = 0;
-				}
-				finally
-				{
-					if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-				} 
+				findParametrsStruct = new FindParametrsStruct();
+				findParametrsStruct.Day = (byte)archiveStruct.DateTime[0].Day;
+				findParametrsStruct.Month = (byte)archiveStruct.DateTime[0].Month;
+				findParametrsStruct.Year = archiveStruct.DateTime[0].Year;
+				findParametrsStruct.Hour = (byte)archiveStruct.DateTime[0].Hour;
+				findParametrsStruct.Minute = (byte)archiveStruct.DateTime[0].Minute;
+				findParametrsStruct.Second = (byte)archiveStruct.DateTime[0].Second;
+				findParametrsStruct.FindValueChannelIndex = 0;
+				findParametrsStruct.Value = 0.0f;
+				findParametrsStruct.Deviation = 0.0f;
+				findParametrsStruct.SuccessFindFlag = 0;
 			}
 
+			lock (lockZoomHistoryList)
 			{
-				object  lock_ = lockZoomHistoryList;
-				bool __lockWasTaken = false;
-				try
+				zoomHistoryList.Clear();
+				if (drawStruct.StartDateTime != archiveStruct.DateTime[0] || drawStruct.StopDateTime != archiveStruct.DateTime[archiveStruct.DateTime.Length - 1])
 				{
-					System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-					zoomHistoryList.Clear();
-					if (drawStruct.StartDateTime != archiveStruct.DateTime[0] || drawStruct.StopDateTime != archiveStruct.DateTime[archiveStruct.DateTime.Length - 1])
-					{
-						ZoomHistoryStruct zoomHistory = new ZoomHistoryStruct();
-						zoomHistory.xMax = archiveStruct.DateTime[archiveStruct.DateTime.Length - 1];
-						zoomHistory.xMin = archiveStruct.DateTime[0];
-						zoomHistory.yMax = 1.0f;
-						zoomHistory.yMin = 0.0f;
-						zoomHistoryList.Add(zoomHistory);
-					}
+					ZoomHistoryStruct zoomHistory = new ZoomHistoryStruct();
+					zoomHistory.xMax = archiveStruct.DateTime[archiveStruct.DateTime.Length - 1];
+					zoomHistory.xMin = archiveStruct.DateTime[0];
+					zoomHistory.yMax = 1.0f;
+					zoomHistory.yMin = 0.0f;
+					zoomHistoryList.Add(zoomHistory);
 				}
-				finally
-				{
-					if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-				} 
 			}
 
 			drawArchiveStruct.cursorDateTimePosition = new DateTime[2];
@@ -894,35 +858,26 @@ namespace ArchiveViewer
 
 					DateTime newXMin1, newXMax1;
 					float newYMin1, newYMax1;
+					lock (lockChartArchiveParametrs)
 					{
-						object  lock_ = lockChartArchiveParametrs;
-						bool __lockWasTaken = false;
-						try
-						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							currentXMin = newXMin1 = newXMin;
-							currentXMax = newXMax1 = newXMax;
-							currentYMin = newYMin1 = newYMin;
-							currentYMax = newYMax1 = newYMax;
-							TimeSpan span = newXMax1 - newXMin1;
-							currentXSeconds = span.TotalSeconds;
-							scrollStepSeconds = (int)(Math.Ceiling(currentXSeconds / 10d));
-							scrollStepValue = (float)(newYMax1 - newYMin1) / 10f;
+						currentXMin = newXMin1 = newXMin;
+						currentXMax = newXMax1 = newXMax;
+						currentYMin = newYMin1 = newYMin;
+						currentYMax = newYMax1 = newYMax;
+						TimeSpan span = newXMax1 - newXMin1;
+						currentXSeconds = span.TotalSeconds;
+						scrollStepSeconds = (int)(Math.Ceiling(currentXSeconds / 10d));
+						scrollStepValue = (float)(newYMax1 - newYMin1) / 10f;
 
-							archiveSecondsInInterval = (int)(Math.Ceiling(currentXSeconds / (890.0)));
-							if (archiveSecondsInInterval > archiveStruct.Interval)
-							{
-								compressFlag = 1;
-							}
-							else
-							{
-								compressFlag = 0;
-							}
-						}
-						finally
+						archiveSecondsInInterval = (int)(Math.Ceiling(currentXSeconds / (890.0)));
+						if (archiveSecondsInInterval > archiveStruct.Interval)
 						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+							compressFlag = 1;
+						}
+						else
+						{
+							compressFlag = 0;
+						}
 					}
 					#endregion
 
@@ -935,41 +890,23 @@ namespace ArchiveViewer
 					drawArchiveStruct.viewXMin = newXMin1;
 					drawArchiveStruct.viewXMax = newXMax1;
 
+					lock (lockArchiveMode)
 					{
-						object  lock_ = lockArchiveMode;
-						bool __lockWasTaken = false;
-						try
-						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							drawArchiveStruct.archiveMode = archiveMode;
-						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						drawArchiveStruct.archiveMode = archiveMode;
 					}
 
+					lock (lockChartArchiveParametrs)
 					{
-						object  lock_ = lockChartArchiveParametrs;
-						bool __lockWasTaken = false;
-						try
+						for (byte channelNumber = 0; channelNumber < 24; channelNumber++)
 						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							for (byte channelNumber = 0; channelNumber < 24; channelNumber++)
-							{
-								drawArchiveStruct.channelEnabled[channelNumber] = channelEnabled[channelNumber];
-							}
-
-							drawArchiveStruct.activeChannelIndex = archiveChannelIndex;
-							drawArchiveStruct.activeFlagIndex = archiveFlagIndex;
-
-							drawArchiveStruct.cursorDateTimePosition[0] = cursorDateTimePosition[0];
-							drawArchiveStruct.cursorDateTimePosition[1] = cursorDateTimePosition[1];
+							drawArchiveStruct.channelEnabled[channelNumber] = channelEnabled[channelNumber];
 						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+
+						drawArchiveStruct.activeChannelIndex = archiveChannelIndex;
+						drawArchiveStruct.activeFlagIndex = archiveFlagIndex;
+
+						drawArchiveStruct.cursorDateTimePosition[0] = cursorDateTimePosition[0];
+						drawArchiveStruct.cursorDateTimePosition[1] = cursorDateTimePosition[1];
 					}
 					#endregion
 
@@ -1002,19 +939,10 @@ namespace ArchiveViewer
 					}
 					Form1.SelfRef.BeginInvoke(new Interface.LabelTextDelegate(Interface.LabelTextInterface), Form1.SelfRef, Form1.SelfRef.label3, label3Text).AsyncWaitHandle.WaitOne(Interface.asyncTimeWait);
 
+					lock (lockChartArchiveParametrs)
 					{
-						object  lock_ = lockChartArchiveParametrs;
-						bool __lockWasTaken = false;
-						try
-						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							currentStartIndex = offsetStart;
-							currentStopIndex = offsetStop;
-						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						currentStartIndex = offsetStart;
+						currentStopIndex = offsetStop;
 					}
 				}
 
@@ -1025,96 +953,60 @@ namespace ArchiveViewer
 					#region Кэширование новых входных параметров
 
 					DateTime currentXMin2, currentXMax2;
+					lock (lockChartArchiveParametrs)
 					{
-						object  lock_ = lockChartArchiveParametrs;
-						bool __lockWasTaken = false;
-						try
-						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							DateTime oldXMin = currentXMin;
-							DateTime oldXMax = currentXMax;
-							currentXMin2 = currentXMin = newXMin;
-							currentXMax2 = currentXMax = newXMax;
-							TimeSpan span = oldXMax - oldXMin;
-							currentXSeconds = span.TotalSeconds;
-						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						DateTime oldXMin = currentXMin;
+						DateTime oldXMax = currentXMax;
+						currentXMin2 = currentXMin = newXMin;
+						currentXMax2 = currentXMax = newXMax;
+						TimeSpan span = oldXMax - oldXMin;
+						currentXSeconds = span.TotalSeconds;
 					}
 					#endregion
 
 					// если x-min выходит за рамки
 					if (currentXMin2 < archiveStruct.DateTime[0])
 					{
+						lock (lockChartArchiveParametrs)
 						{
-							object  lock_ = lockChartArchiveParametrs;
-							bool __lockWasTaken = false;
-							try
-							{
-								System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-								currentXMin2 = currentXMin = newXMin = archiveStruct.DateTime[0];
-								currentXMax2 = currentXMax = newXMax = currentXMin2.AddSeconds(currentXSeconds);
-							}
-							finally
-							{
-								if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-							} 
+							currentXMin2 = currentXMin = newXMin = archiveStruct.DateTime[0];
+							currentXMax2 = currentXMax = newXMax = currentXMin2.AddSeconds(currentXSeconds);
 						}
 					}
 					// если x-max выходит за рамки
 					else if (currentXMax2 > archiveStruct.DateTime[archiveStruct.DateTime.Length - 1])
 					{
+						lock (lockChartArchiveParametrs)
 						{
-							object  lock_ = lockChartArchiveParametrs;
-							bool __lockWasTaken = false;
-							try
-							{
-								System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-								currentXMax2 = currentXMax = newXMax = archiveStruct.DateTime[archiveStruct.DateTime.Length - 1];
-								currentXMin2 = currentXMin = newXMin = currentXMax2.Subtract(TimeSpan.FromSeconds(currentXSeconds));
-							}
-							finally
-							{
-								if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-							} 
+							currentXMax2 = currentXMax = newXMax = archiveStruct.DateTime[archiveStruct.DateTime.Length - 1];
+							currentXMin2 = currentXMin = newXMin = currentXMax2.Subtract(TimeSpan.FromSeconds(currentXSeconds));
 						}
 					}
 
 					#region Кэширование новых параметров зума
+					lock (lockZoomHistoryList)
 					{
-						object  lock_ = lockZoomHistoryList;
-						bool __lockWasTaken = false;
-						try
+						if (zoomHistoryList.Count > 1)
 						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							if (zoomHistoryList.Count > 1)
+							for (int c = 1; c < zoomHistoryList.Count; c++)
 							{
-								for (int c = 1; c < zoomHistoryList.Count; c++)
+								ZoomHistoryStruct zoomHistory = zoomHistoryList[c];
+								TimeSpan span = zoomHistory.xMax - zoomHistory.xMin;
+								double localCurrentXSeconds = span.TotalSeconds;
+								DateTime localNewXMax = currentXMin2.AddSeconds(localCurrentXSeconds);
+								if (localNewXMax > archiveStruct.DateTime[archiveStruct.DateTime.Length - 1])
 								{
-									ZoomHistoryStruct zoomHistory = zoomHistoryList[c];
-									TimeSpan span = zoomHistory.xMax - zoomHistory.xMin;
-									double localCurrentXSeconds = span.TotalSeconds;
-									DateTime localNewXMax = currentXMin2.AddSeconds(localCurrentXSeconds);
-									if (localNewXMax > archiveStruct.DateTime[archiveStruct.DateTime.Length - 1])
-									{
-										zoomHistory.xMax = archiveStruct.DateTime[archiveStruct.DateTime.Length - 1];
-										zoomHistory.xMin = archiveStruct.DateTime[archiveStruct.DateTime.Length - 1].Subtract(TimeSpan.FromSeconds(localCurrentXSeconds));
-									}
-									else
-									{
-										zoomHistory.xMin = currentXMin2;
-										zoomHistory.xMax = localNewXMax;
-									}
-									zoomHistoryList[c] = zoomHistory;
+									zoomHistory.xMax = archiveStruct.DateTime[archiveStruct.DateTime.Length - 1];
+									zoomHistory.xMin = archiveStruct.DateTime[archiveStruct.DateTime.Length - 1].Subtract(TimeSpan.FromSeconds(localCurrentXSeconds));
 								}
+								else
+								{
+									zoomHistory.xMin = currentXMin2;
+									zoomHistory.xMax = localNewXMax;
+								}
+								zoomHistoryList[c] = zoomHistory;
 							}
 						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
 					}
 					#endregion
 
@@ -1126,56 +1018,29 @@ namespace ArchiveViewer
 					drawArchiveStruct.viewXMin = currentXMin2;
 					drawArchiveStruct.viewXMax = currentXMax2;
 
+					lock (lockArchiveMode)
 					{
-						object  lock_ = lockArchiveMode;
-						bool __lockWasTaken = false;
-						try
-						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							drawArchiveStruct.archiveMode = archiveMode;
-						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						drawArchiveStruct.archiveMode = archiveMode;
 					}
 
+					lock (lockChartArchiveParametrs)
 					{
-						object  lock_ = lockChartArchiveParametrs;
-						bool __lockWasTaken = false;
-						try
+						for (byte channelNumber = 0; channelNumber < 24; channelNumber++)
 						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							for (byte channelNumber = 0; channelNumber < 24; channelNumber++)
-							{
-								drawArchiveStruct.channelEnabled[channelNumber] = channelEnabled[channelNumber];
-							}
-							drawArchiveStruct.activeChannelIndex = archiveChannelIndex;
-							drawArchiveStruct.activeFlagIndex = archiveFlagIndex;
-							drawArchiveStruct.cursorDateTimePosition[0] = cursorDateTimePosition[0];
-							drawArchiveStruct.cursorDateTimePosition[1] = cursorDateTimePosition[1];
+							drawArchiveStruct.channelEnabled[channelNumber] = channelEnabled[channelNumber];
 						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						drawArchiveStruct.activeChannelIndex = archiveChannelIndex;
+						drawArchiveStruct.activeFlagIndex = archiveFlagIndex;
+						drawArchiveStruct.cursorDateTimePosition[0] = cursorDateTimePosition[0];
+						drawArchiveStruct.cursorDateTimePosition[1] = cursorDateTimePosition[1];
 					}
 					#endregion
 
 					Graph.DrawArchive(ref valuePointSeries, ref setpointPointSeries, ref flagSeries, drawArchiveStruct);
+					lock (lockChartArchiveParametrs)
 					{
-						object  lock_ = lockChartArchiveParametrs;
-						bool __lockWasTaken = false;
-						try
-						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							currentStartIndex = offsetStart;
-							currentStopIndex = offsetStop;
-						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						currentStartIndex = offsetStart;
+						currentStopIndex = offsetStop;
 					}
 				}
 
@@ -1187,56 +1052,29 @@ namespace ArchiveViewer
 
 					float newSeconds;
 					float currentYMax2, currentYMin2;
+					lock (lockChartArchiveParametrs)
 					{
-						object  lock_ = lockChartArchiveParametrs;
-						bool __lockWasTaken = false;
-						try
-						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							currentYMin2 = currentYMin = newYMin;
-							currentYMax2 = currentYMax = newYMax;
-							newSeconds = currentYMax2 - currentYMin2;
-						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						currentYMin2 = currentYMin = newYMin;
+						currentYMax2 = currentYMax = newYMax;
+						newSeconds = currentYMax2 - currentYMin2;
 					}
 
 					if (currentYMax2 > currentYMin2)
 					{
 						if (currentYMin2 < 0f)
 						{
+							lock (lockChartArchiveParametrs)
 							{
-								object  lock_ = lockChartArchiveParametrs;
-								bool __lockWasTaken = false;
-								try
-								{
-									System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-									currentYMin2 = 0f;
-									currentYMax2 = newSeconds;
-								}
-								finally
-								{
-									if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-								} 
+								currentYMin2 = 0f;
+								currentYMax2 = newSeconds;
 							}
 						}
 						else if (currentYMax2 > 1f)
 						{
+							lock (lockChartArchiveParametrs)
 							{
-								object  lock_ = lockChartArchiveParametrs;
-								bool __lockWasTaken = false;
-								try
-								{
-									System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-									currentYMax2 = 1f;
-									currentYMin2 = 1f - newSeconds;
-								}
-								finally
-								{
-									if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-								} 
+								currentYMax2 = 1f;
+								currentYMin2 = 1f - newSeconds;
 							}
 						}
 					}
@@ -1250,57 +1088,30 @@ namespace ArchiveViewer
 					drawArchiveStruct.viewYMax = currentYMax2;
 					drawArchiveStruct.viewYMin = currentYMin2;
 
+					lock (lockArchiveMode)
 					{
-						object  lock_ = lockArchiveMode;
-						bool __lockWasTaken = false;
-						try
-						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							drawArchiveStruct.archiveMode = archiveMode;
-						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						drawArchiveStruct.archiveMode = archiveMode;
 					}
 
+					lock (lockChartArchiveParametrs)
 					{
-						object  lock_ = lockChartArchiveParametrs;
-						bool __lockWasTaken = false;
-						try
+						for (byte channelNumber = 0; channelNumber < 24; channelNumber++)
 						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							for (byte channelNumber = 0; channelNumber < 24; channelNumber++)
-							{
-								drawArchiveStruct.channelEnabled[channelNumber] = channelEnabled[channelNumber];
-							}
-							drawArchiveStruct.activeChannelIndex = archiveChannelIndex;
-							drawArchiveStruct.activeFlagIndex = archiveFlagIndex;
-							drawArchiveStruct.cursorDateTimePosition[0] = cursorDateTimePosition[0];
-							drawArchiveStruct.cursorDateTimePosition[1] = cursorDateTimePosition[1];
+							drawArchiveStruct.channelEnabled[channelNumber] = channelEnabled[channelNumber];
 						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						drawArchiveStruct.activeChannelIndex = archiveChannelIndex;
+						drawArchiveStruct.activeFlagIndex = archiveFlagIndex;
+						drawArchiveStruct.cursorDateTimePosition[0] = cursorDateTimePosition[0];
+						drawArchiveStruct.cursorDateTimePosition[1] = cursorDateTimePosition[1];
 					}
 					#endregion
 
 					Graph.DrawArchive(ref valuePointSeries, ref setpointPointSeries, ref flagSeries, drawArchiveStruct);
 
+					lock (lockChartArchiveParametrs)
 					{
-						object  lock_ = lockChartArchiveParametrs;
-						bool __lockWasTaken = false;
-						try
-						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							currentYMin = currentYMin2;
-							currentYMax = currentYMax2;
-						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						currentYMin = currentYMin2;
+						currentYMax = currentYMax2;
 					}
 				}
 
@@ -1310,39 +1121,21 @@ namespace ArchiveViewer
 
 					#region Подготовка параметров анализа и отрисовки к рисованию
 
+					lock (lockArchiveMode)
 					{
-						object  lock_ = lockArchiveMode;
-						bool __lockWasTaken = false;
-						try
-						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							drawArchiveStruct.archiveMode = archiveMode;
-						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						drawArchiveStruct.archiveMode = archiveMode;
 					}
 
+					lock (lockChartArchiveParametrs)
 					{
-						object  lock_ = lockChartArchiveParametrs;
-						bool __lockWasTaken = false;
-						try
+						drawArchiveStruct.activeChannelIndex = archiveChannelIndex;
+						drawArchiveStruct.activeFlagIndex = archiveFlagIndex;
+						drawArchiveStruct.cursorDateTimePosition[0] = cursorDateTimePosition[0];
+						drawArchiveStruct.cursorDateTimePosition[1] = cursorDateTimePosition[1];
+						for (byte channelNumber = 0; channelNumber < 24; channelNumber++)
 						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							drawArchiveStruct.activeChannelIndex = archiveChannelIndex;
-							drawArchiveStruct.activeFlagIndex = archiveFlagIndex;
-							drawArchiveStruct.cursorDateTimePosition[0] = cursorDateTimePosition[0];
-							drawArchiveStruct.cursorDateTimePosition[1] = cursorDateTimePosition[1];
-							for (byte channelNumber = 0; channelNumber < 24; channelNumber++)
-							{
-								drawArchiveStruct.channelEnabled[channelNumber] = channelEnabled[channelNumber];
-							}
+							drawArchiveStruct.channelEnabled[channelNumber] = channelEnabled[channelNumber];
 						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
 					}
 
 					CheckChannelParametrs(channelEnabled, out localNormalizationFlag, out drawArchiveStruct.yTitle, out drawArchiveStruct.axisMaxValue, out drawArchiveStruct.axisMinValue);
@@ -1380,39 +1173,21 @@ namespace ArchiveViewer
 				else if (index == 6)
 				{
 					refreshFlagEvent.Reset();
+					lock (lockArchiveMode)
 					{
-						object  lock_ = lockArchiveMode;
-						bool __lockWasTaken = false;
-						try
-						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							drawArchiveStruct.archiveMode = archiveMode;
-						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						drawArchiveStruct.archiveMode = archiveMode;
 					}
 
+					lock (lockChartArchiveParametrs)
 					{
-						object  lock_ = lockChartArchiveParametrs;
-						bool __lockWasTaken = false;
-						try
+						for (byte i = 0; i < 24; i++)
 						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							for (byte i = 0; i < 24; i++)
-							{
-								drawArchiveStruct.channelEnabled[i] = channelEnabled[i];
-							}
-							drawArchiveStruct.activeChannelIndex = archiveChannelIndex;
-							drawArchiveStruct.activeFlagIndex = archiveFlagIndex;
-							drawArchiveStruct.cursorDateTimePosition[0] = cursorDateTimePosition[0];
-							drawArchiveStruct.cursorDateTimePosition[1] = cursorDateTimePosition[1];
+							drawArchiveStruct.channelEnabled[i] = channelEnabled[i];
 						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						drawArchiveStruct.activeChannelIndex = archiveChannelIndex;
+						drawArchiveStruct.activeFlagIndex = archiveFlagIndex;
+						drawArchiveStruct.cursorDateTimePosition[0] = cursorDateTimePosition[0];
+						drawArchiveStruct.cursorDateTimePosition[1] = cursorDateTimePosition[1];
 					}
 					Graph.DrawArchive(ref valuePointSeries, ref setpointPointSeries, ref flagSeries, drawArchiveStruct);
 				}
@@ -1433,18 +1208,9 @@ namespace ArchiveViewer
 
 					Interface.WaitScreenThreadFunc(new Interface.WaitScreenStruct() {DescriptionText = "Подготовка к печати", ProcentText = string.Empty, CancelButtonShow = 0, FormHeight = 64});
 
+					lock (lockApplicationSetting)
 					{
-						object  lock_ = lockApplicationSetting;
-						bool __lockWasTaken = false;
-						try
-						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							applicationSettingStructInternal = applicationSettingStruct;
-						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						applicationSettingStructInternal = applicationSettingStruct;
 					}
 					Form6.SelfRef.printDocument1.PrinterSettings.PrinterName = Print.printerSettings.PrinterName;
 					Form6.SelfRef.printDocument1.DocumentName = "print_" + archiveStruct.FileName;
@@ -1469,54 +1235,45 @@ namespace ArchiveViewer
 						Proccessing(printArchiveStruct.viewXMin, printArchiveStruct.viewXMax, compressFlag, archiveSecondsInInterval, out currentOffsetStart, out currentOffsetStop, out localValuePointSeries, out localSetpointPointSeries, out localFlagSeries);
 					}
 
+					lock (Print.lockPrint)
 					{
-						object  lock_ = Print.lockPrint;
-						bool __lockWasTaken = false;
-						try
+						printArchiveStruct.channelEnabled = new byte[24];
+						printArchiveStruct.setpointEnabled = new byte[24][];
+						for (byte channelNumber = 0; channelNumber < 24; channelNumber++)
 						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							printArchiveStruct.channelEnabled = new byte[24];
-							printArchiveStruct.setpointEnabled = new byte[24][];
-							for (byte channelNumber = 0; channelNumber < 24; channelNumber++)
+							printArchiveStruct.channelEnabled[channelNumber] = Print.channelEnabled[channelNumber];
+							printArchiveStruct.setpointEnabled[channelNumber] = new byte[4];
+							for (byte setpointIndex = 0; setpointIndex < 4; setpointIndex++)
 							{
-								printArchiveStruct.channelEnabled[channelNumber] = Print.channelEnabled[channelNumber];
-								printArchiveStruct.setpointEnabled[channelNumber] = new byte[4];
-								for (byte setpointIndex = 0; setpointIndex < 4; setpointIndex++)
-								{
-									printArchiveStruct.setpointEnabled[channelNumber][setpointIndex] = Print.setpointEnabled[channelNumber][setpointIndex];
-								}
+								printArchiveStruct.setpointEnabled[channelNumber][setpointIndex] = Print.setpointEnabled[channelNumber][setpointIndex];
 							}
-							printArchiveStruct.channelNumber = new byte[Print.channelNumber.Length];
-							for (int c = 0; c < Print.channelNumber.Length; c++)
-							{
-								printArchiveStruct.channelNumber[c] = Print.channelNumber[c];
-							}
-
-							printArchiveStruct.orientationMode = applicationSettingStructInternal.OrientationMode;
-							if (applicationSettingStructInternal.OrientationMode == 0)
-							{
-								Form6.SelfRef.printDocument1.DefaultPageSettings.Landscape = false;
-								printArchiveStruct.printRectangle.X = Print.printRectangle.X = 354;
-								printArchiveStruct.printRectangle.Y = Print.printRectangle.Y = 177;
-								printArchiveStruct.printRectangle.Width = Print.printRectangle.Width = 1949;
-								printArchiveStruct.printRectangle.Height = Print.printRectangle.Height = 3154;
-							}
-							else
-							{
-								Form6.SelfRef.printDocument1.DefaultPageSettings.Landscape = true;
-								printArchiveStruct.printRectangle.X = Print.printRectangle.X = 354;
-								printArchiveStruct.printRectangle.Y = Print.printRectangle.Y = 177;
-								printArchiveStruct.printRectangle.Width = Print.printRectangle.Width = 2977;
-								printArchiveStruct.printRectangle.Height = Print.printRectangle.Height = 2126;
-							}
-
-							CheckChannelParametrs(printArchiveStruct.channelEnabled, out printNormalizationFlag, out printArchiveStruct.yTitle, out printArchiveStruct.axisMaxValue, out printArchiveStruct.axisMinValue);
-							flag = Print.PrintArchive(ref localValuePointSeries, ref localSetpointPointSeries, ref localFlagSeries, printArchiveStruct, out Print.printBitmap);
 						}
-						finally
+						printArchiveStruct.channelNumber = new byte[Print.channelNumber.Length];
+						for (int c = 0; c < Print.channelNumber.Length; c++)
 						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+							printArchiveStruct.channelNumber[c] = Print.channelNumber[c];
+						}
+
+						printArchiveStruct.orientationMode = applicationSettingStructInternal.OrientationMode;
+						if (applicationSettingStructInternal.OrientationMode == 0)
+						{
+							Form6.SelfRef.printDocument1.DefaultPageSettings.Landscape = false;
+							printArchiveStruct.printRectangle.X = Print.printRectangle.X = 354;
+							printArchiveStruct.printRectangle.Y = Print.printRectangle.Y = 177;
+							printArchiveStruct.printRectangle.Width = Print.printRectangle.Width = 1949;
+							printArchiveStruct.printRectangle.Height = Print.printRectangle.Height = 3154;
+						}
+						else
+						{
+							Form6.SelfRef.printDocument1.DefaultPageSettings.Landscape = true;
+							printArchiveStruct.printRectangle.X = Print.printRectangle.X = 354;
+							printArchiveStruct.printRectangle.Y = Print.printRectangle.Y = 177;
+							printArchiveStruct.printRectangle.Width = Print.printRectangle.Width = 2977;
+							printArchiveStruct.printRectangle.Height = Print.printRectangle.Height = 2126;
+						}
+
+						CheckChannelParametrs(printArchiveStruct.channelEnabled, out printNormalizationFlag, out printArchiveStruct.yTitle, out printArchiveStruct.axisMaxValue, out printArchiveStruct.axisMinValue);
+						flag = Print.PrintArchive(ref localValuePointSeries, ref localSetpointPointSeries, ref localFlagSeries, printArchiveStruct, out Print.printBitmap);
 					}
 					Interface.waitScreenThreadExit.Set();
 					Interface.waitScreenThreadClose.WaitOne(TimeSpan.FromSeconds(5));
@@ -1533,39 +1290,21 @@ namespace ArchiveViewer
 				else if (index == 8)
 				{
 					refreshEvent.Reset();
+					lock (lockArchiveMode)
 					{
-						object  lock_ = lockArchiveMode;
-						bool __lockWasTaken = false;
-						try
-						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							drawArchiveStruct.archiveMode = archiveMode;
-						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						drawArchiveStruct.archiveMode = archiveMode;
 					}
 
+					lock (lockChartArchiveParametrs)
 					{
-						object  lock_ = lockChartArchiveParametrs;
-						bool __lockWasTaken = false;
-						try
+						for (byte i = 0; i < 24; i++)
 						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							for (byte i = 0; i < 24; i++)
-							{
-								drawArchiveStruct.channelEnabled[i] = channelEnabled[i];
-							}
-							drawArchiveStruct.activeChannelIndex = archiveChannelIndex;
-							drawArchiveStruct.activeFlagIndex = archiveFlagIndex;
-							drawArchiveStruct.cursorDateTimePosition[0] = cursorDateTimePosition[0];
-							drawArchiveStruct.cursorDateTimePosition[1] = cursorDateTimePosition[1];
+							drawArchiveStruct.channelEnabled[i] = channelEnabled[i];
 						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						drawArchiveStruct.activeChannelIndex = archiveChannelIndex;
+						drawArchiveStruct.activeFlagIndex = archiveFlagIndex;
+						drawArchiveStruct.cursorDateTimePosition[0] = cursorDateTimePosition[0];
+						drawArchiveStruct.cursorDateTimePosition[1] = cursorDateTimePosition[1];
 					}
 					Graph.DrawArchive(ref valuePointSeries, ref setpointPointSeries, ref flagSeries, drawArchiveStruct);
 				}
@@ -1586,43 +1325,25 @@ namespace ArchiveViewer
 			float currentYMax, currentYMin;
 			byte[] channelEnabled;
 
+			lock (Graph.lockChart)
 			{
-				object  lock_ = Graph.lockChart;
-				bool __lockWasTaken = false;
-				try
-				{
-					System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-					chartAreaRectangle = Graph.chartAreaRectangle;
-				}
-				finally
-				{
-					if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-				} 
+				chartAreaRectangle = Graph.chartAreaRectangle;
 			}
 
+			lock (lockChartArchiveParametrs)
 			{
-				object  lock_ = lockChartArchiveParametrs;
-				bool __lockWasTaken = false;
-				try
+				compressFlag = Main.compressFlag;
+				cursorMode = Main.cursorMode;
+				archiveSecondsInInterval = Main.archiveSecondsInInterval;
+				currentXMax = Main.currentXMax;
+				currentXMin = Main.currentXMin;
+				currentYMax = Main.currentYMax;
+				currentYMin = Main.currentYMin;
+				channelEnabled = new byte[Main.channelEnabled.Length];
+				for (int c = 0; c < Main.channelEnabled.Length; c++)
 				{
-					System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-					compressFlag = Main.compressFlag;
-					cursorMode = Main.cursorMode;
-					archiveSecondsInInterval = Main.archiveSecondsInInterval;
-					currentXMax = Main.currentXMax;
-					currentXMin = Main.currentXMin;
-					currentYMax = Main.currentYMax;
-					currentYMin = Main.currentYMin;
-					channelEnabled = new byte[Main.channelEnabled.Length];
-					for (int c = 0; c < Main.channelEnabled.Length; c++)
-					{
-						channelEnabled[c] = Main.channelEnabled[c];
-					}
+					channelEnabled[c] = Main.channelEnabled[c];
 				}
-				finally
-				{
-					if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-				} 
 			}
 			#endregion
 
@@ -1641,19 +1362,10 @@ namespace ArchiveViewer
 			else
 			{
 				CursorValue(cursorStruct.CursorDateTimePosition, channelEnabled, out newChannelCursorData, out newCursorIntervalData, out cursorStruct.CursorDateTimePosition);
+				lock (lockChartArchiveParametrs)
 				{
-					object  lock_ = lockChartArchiveParametrs;
-					bool __lockWasTaken = false;
-					try
-					{
-						System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-						cursorDateTimePosition[0] = cursorStruct.CursorDateTimePosition[0];
-						cursorDateTimePosition[1] = cursorStruct.CursorDateTimePosition[1];
-					}
-					finally
-					{
-						if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-					} 
+					cursorDateTimePosition[0] = cursorStruct.CursorDateTimePosition[0];
+					cursorDateTimePosition[1] = cursorStruct.CursorDateTimePosition[1];
 				}
 				Form1.SelfRef.BeginInvoke(new Interface.DrawCursorDelegate(Interface.DrawCursorInterface), currentXMin, currentXMax, currentYMin, currentYMax, cursorStruct.CursorDateTimePosition, chartAreaRectangle).AsyncWaitHandle.WaitOne(Interface.asyncTimeWait);
 			}
@@ -1661,20 +1373,11 @@ namespace ArchiveViewer
 
 			#region Отображение данных курсоров
 
+			lock (lockCursorData)
 			{
-				object  lock_ = lockCursorData;
-				bool __lockWasTaken = false;
-				try
-				{
-					System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-					cursorData[0] = newChannelCursorData[0];
-					cursorData[1] = newChannelCursorData[1];
-					cursorIntervalData = newCursorIntervalData;
-				}
-				finally
-				{
-					if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-				} 
+				cursorData[0] = newChannelCursorData[0];
+				cursorData[1] = newChannelCursorData[1];
+				cursorIntervalData = newCursorIntervalData;
 			}
 
 			Form4.SelfRef.BeginInvoke(new Interface.CursorDataDelegate(Interface.CursorDataInterface), newChannelCursorData, cursorStruct.CursorDateTimePosition, newCursorIntervalData).AsyncWaitHandle.WaitOne(Interface.asyncTimeWait);
@@ -1696,19 +1399,10 @@ namespace ArchiveViewer
 			Interface.WaitScreenThreadFunc(new Interface.WaitScreenStruct() { DescriptionText = "Поиск", ProcentText = string.Empty, CancelButtonShow = 1, FormHeight = 100 });
 			DateTime currentXMin, currentXMax;
 
+			lock (lockFindParametrs)
 			{
-				object  lock_ = lockFindParametrs;
-				bool __lockWasTaken = false;
-				try
-				{
-					System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-					findParametrsStruct.SuccessFindFlag = 0;
-					findParametrsStruct.FindResultType = 0;
-				}
-				finally
-				{
-					if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-				} 
+				findParametrsStruct.SuccessFindFlag = 0;
+				findParametrsStruct.FindResultType = 0;
 			}
 			refreshEvent.Set();
 			#endregion
@@ -1804,35 +1498,17 @@ namespace ArchiveViewer
 			#region Если дата найдена
 			if (resultFound == 1)
 			{
+				lock (lockChartArchiveParametrs)
 				{
-					object  lock_ = lockChartArchiveParametrs;
-					bool __lockWasTaken = false;
-					try
-					{
-						System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-						findParametrsStruct.SuccessFindFlag = 1;
-						findParametrsStruct.FindResultType = 0;
-						findParametrsStruct.FindDateTime = foundDatetime;
-					}
-					finally
-					{
-						if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-					} 
+					findParametrsStruct.SuccessFindFlag = 1;
+					findParametrsStruct.FindResultType = 0;
+					findParametrsStruct.FindDateTime = foundDatetime;
 				}
 
+				lock (lockChartArchiveParametrs)
 				{
-					object  lock_ = lockChartArchiveParametrs;
-					bool __lockWasTaken = false;
-					try
-					{
-						System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-						currentXMin = Main.currentXMin;
-						currentXMax = Main.currentXMax;
-					}
-					finally
-					{
-						if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-					} 
+					currentXMin = Main.currentXMin;
+					currentXMax = Main.currentXMax;
 				}
 				TimeSpan span = currentXMax - currentXMin;
 				double currentSeconds = span.TotalSeconds;
@@ -1854,19 +1530,10 @@ namespace ArchiveViewer
 						localXMax = archiveStruct.DateTime[archiveStruct.DateTime.Length - 1];
 						localXMin = localXMax.Subtract(TimeSpan.FromSeconds(currentSeconds));
 					}
+					lock (lockChartArchiveParametrs)
 					{
-						object  lock_ = lockChartArchiveParametrs;
-						bool __lockWasTaken = false;
-						try
-						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							newXMin = localXMin;
-							newXMax = localXMax;
-						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						newXMin = localXMin;
+						newXMax = localXMax;
 					}
 					xscrollEvent.Set();
 				}
@@ -1904,72 +1571,54 @@ namespace ArchiveViewer
 			Interface.WaitScreenThreadFunc(new Interface.WaitScreenStruct() { DescriptionText = "Поиск", ProcentText = string.Empty, CancelButtonShow = 1, FormHeight = 100 });
 
 			int currentOffset;
+			lock (lockFindParametrs)
 			{
-				object  lock_ = lockFindParametrs;
-				bool __lockWasTaken = false;
-				try
-				{
-					System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-					findParametrsStruct.SuccessFindFlag = 0;
-					findParametrsStruct.FindResultType = 1;
-				}
-				finally
-				{
-					if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-				} 
+				findParametrsStruct.SuccessFindFlag = 0;
+				findParametrsStruct.FindResultType = 1;
 			}
 			refreshEvent.Set();
 
+			lock (lockFindParametrs)
 			{
-				object  lock_ = lockFindParametrs;
-				bool __lockWasTaken = false;
-				try
+				if (findValue.ChannelIndex != findParametrsStruct.FindValueChannelIndex || findValue.Direction != findParametrsStruct.FindValueResultDirection || findValue.Deviation != findParametrsStruct.Deviation || findValue.Value != findParametrsStruct.Value)
 				{
-					System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-					if (findValue.ChannelIndex != findParametrsStruct.FindValueChannelIndex || findValue.Direction != findParametrsStruct.FindValueResultDirection || findValue.Deviation != findParametrsStruct.Deviation || findValue.Value != findParametrsStruct.Value)
+					if (findValue.Direction == 0)
 					{
-						if (findValue.Direction == 0)
+						findParametrsStruct.FindValueResultOffset = 0;
+					}
+					else
+					{
+						findParametrsStruct.FindValueResultOffset = archiveStruct.DateTime.Length - 1;
+					}
+				}
+				else
+				{
+					if (findValue.Direction == 0)
+					{
+						// ищу в направлении вперед
+						if (findParametrsStruct.FindValueResultOffset >= (archiveStruct.DateTime.Length - 1))
 						{
 							findParametrsStruct.FindValueResultOffset = 0;
 						}
 						else
 						{
-							findParametrsStruct.FindValueResultOffset = archiveStruct.DateTime.Length - 1;
+							findParametrsStruct.FindValueResultOffset++;
 						}
 					}
 					else
 					{
-						if (findValue.Direction == 0)
+						// ищу в направлении назад
+						if (findParametrsStruct.FindValueResultOffset <= 0)
 						{
-							// ищу в направлении вперед
-							if (findParametrsStruct.FindValueResultOffset >= (archiveStruct.DateTime.Length - 1))
-							{
-								findParametrsStruct.FindValueResultOffset = 0;
-							}
-							else
-							{
-								findParametrsStruct.FindValueResultOffset++;
-							}
+							findParametrsStruct.FindValueResultOffset = archiveStruct.DateTime.Length - 1;
 						}
 						else
 						{
-							// ищу в направлении назад
-							if (findParametrsStruct.FindValueResultOffset <= 0)
-							{
-								findParametrsStruct.FindValueResultOffset = archiveStruct.DateTime.Length - 1;
-							}
-							else
-							{
-								findParametrsStruct.FindValueResultOffset--;
-							}
+							findParametrsStruct.FindValueResultOffset--;
 						}
 					}
-					currentOffset = findParametrsStruct.FindValueResultOffset;
 				}
-				finally
-				{
-					if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-				} 
+				currentOffset = findParametrsStruct.FindValueResultOffset;
 			}
 			#endregion
 
@@ -2037,42 +1686,24 @@ namespace ArchiveViewer
 			#region Если значение найдено
 			if (resultFoundFlag == 1)
 			{
+				lock (lockFindParametrs)
 				{
-					object  lock_ = lockFindParametrs;
-					bool __lockWasTaken = false;
-					try
-					{
-						System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-						findParametrsStruct.SuccessFindFlag = 1;
-						findParametrsStruct.FindResultType = 1;
-						findParametrsStruct.FindValueResultOffset = currentOffset;
-						findParametrsStruct.FindValueResultChannelIndex = findValue.ChannelIndex;
-						findParametrsStruct.FindValueResultValue = findValue.Value;
-						findParametrsStruct.FindValueResultDeviation = findValue.Deviation;
-						findParametrsStruct.FindValueResultDirection = findValue.Direction;
-					}
-					finally
-					{
-						if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-					} 
+					findParametrsStruct.SuccessFindFlag = 1;
+					findParametrsStruct.FindResultType = 1;
+					findParametrsStruct.FindValueResultOffset = currentOffset;
+					findParametrsStruct.FindValueResultChannelIndex = findValue.ChannelIndex;
+					findParametrsStruct.FindValueResultValue = findValue.Value;
+					findParametrsStruct.FindValueResultDeviation = findValue.Deviation;
+					findParametrsStruct.FindValueResultDirection = findValue.Direction;
 				}
 
 				DateTime localDatetime = archiveStruct.DateTime[currentOffset];
 				DateTime currentXMin;
 				DateTime currentXMax;
+				lock (lockChartArchiveParametrs)
 				{
-					object  lock_ = lockChartArchiveParametrs;
-					bool __lockWasTaken = false;
-					try
-					{
-						System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-						currentXMin = Main.currentXMin;
-						currentXMax = Main.currentXMax;
-					}
-					finally
-					{
-						if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-					} 
+					currentXMin = Main.currentXMin;
+					currentXMax = Main.currentXMax;
 				}
 
 				TimeSpan span = currentXMax - currentXMin;
@@ -2095,19 +1726,10 @@ namespace ArchiveViewer
 						localXMax = archiveStruct.DateTime[archiveStruct.DateTime.Length - 1];
 						localXMin = localXMax.Subtract(TimeSpan.FromSeconds(currentSeconds));
 					}
+					lock (lockChartArchiveParametrs)
 					{
-						object  lock_ = lockChartArchiveParametrs;
-						bool __lockWasTaken = false;
-						try
-						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							newXMin = localXMin;
-							newXMax = localXMax;
-						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						newXMin = localXMin;
+						newXMax = localXMax;
 					}
 					xscrollEvent.Set();
 				}
@@ -2128,35 +1750,17 @@ namespace ArchiveViewer
 				Interface.waitScreenThreadClose.WaitOne(TimeSpan.FromSeconds(5));
 				if (findValue.Direction == 0)
 				{
+					lock (lockFindParametrs)
 					{
-						object  lock_ = lockFindParametrs;
-						bool __lockWasTaken = false;
-						try
-						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							findParametrsStruct.FindValueResultOffset = 0;
-						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						findParametrsStruct.FindValueResultOffset = 0;
 					}
 					Interface.MessageBoxFunc(Form1.SelfRef, "Поиск достиг конца архива", "Внимание");
 				}
 				else
 				{
+					lock (lockFindParametrs)
 					{
-						object  lock_ = lockFindParametrs;
-						bool __lockWasTaken = false;
-						try
-						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							findParametrsStruct.FindValueResultOffset = archiveStruct.DateTime.Length - 1;
-						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						findParametrsStruct.FindValueResultOffset = archiveStruct.DateTime.Length - 1;
 					}
 					Interface.MessageBoxFunc(Form1.SelfRef, "Поиск достиг начала архива", "Внимание");
 				}
@@ -2177,73 +1781,55 @@ namespace ArchiveViewer
 			Interface.WaitScreenThreadFunc(new Interface.WaitScreenStruct() { DescriptionText = "Поиск", ProcentText = string.Empty, CancelButtonShow = 1, FormHeight = 100 });
 
 			int currentOffset;
+			lock (lockFindParametrs)
 			{
-				object  lock_ = lockFindParametrs;
-				bool __lockWasTaken = false;
-				try
-				{
-					System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-					findParametrsStruct.SuccessFindFlag = 0;
-					findParametrsStruct.FindResultType = 2;
-				}
-				finally
-				{
-					if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-				} 
+				findParametrsStruct.SuccessFindFlag = 0;
+				findParametrsStruct.FindResultType = 2;
 			}
 			refreshEvent.Set();
+			lock (lockFindParametrs)
 			{
-				object  lock_ = lockFindParametrs;
-				bool __lockWasTaken = false;
-				try
+				if (findEvent.ChannelIndex != findParametrsStruct.FindEventChannelIndex || findEvent.Direction != findParametrsStruct.FindEventResultDirection || findEvent.Event != findParametrsStruct.FindEventResultEvent)
 				{
-					System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-					if (findEvent.ChannelIndex != findParametrsStruct.FindEventChannelIndex || findEvent.Direction != findParametrsStruct.FindEventResultDirection || findEvent.Event != findParametrsStruct.FindEventResultEvent)
+					if (findEvent.Direction == 0)
 					{
-						if (findEvent.Direction == 0)
+						// поиск в прямом направлении
+						findParametrsStruct.FindEventResultOffset = 0;
+					}
+					else
+					{
+						// поиск в обратном направлении
+						findParametrsStruct.FindEventResultOffset = archiveStruct.DateTime.Length - 1;
+					}
+				}
+				else
+				{
+					if (findEvent.Direction == 0)
+					{
+						// ищу в направлении вперед
+						if (findParametrsStruct.FindEventResultOffset >= (archiveStruct.DateTime.Length - 1))
 						{
-							// поиск в прямом направлении
 							findParametrsStruct.FindEventResultOffset = 0;
 						}
 						else
 						{
-							// поиск в обратном направлении
-							findParametrsStruct.FindEventResultOffset = archiveStruct.DateTime.Length - 1;
+							findParametrsStruct.FindEventResultOffset++;
 						}
 					}
 					else
 					{
-						if (findEvent.Direction == 0)
+						// ищу в направлении назад
+						if (findParametrsStruct.FindEventResultOffset <= 0)
 						{
-							// ищу в направлении вперед
-							if (findParametrsStruct.FindEventResultOffset >= (archiveStruct.DateTime.Length - 1))
-							{
-								findParametrsStruct.FindEventResultOffset = 0;
-							}
-							else
-							{
-								findParametrsStruct.FindEventResultOffset++;
-							}
+							findParametrsStruct.FindEventResultOffset = archiveStruct.DateTime.Length - 1;
 						}
 						else
 						{
-							// ищу в направлении назад
-							if (findParametrsStruct.FindEventResultOffset <= 0)
-							{
-								findParametrsStruct.FindEventResultOffset = archiveStruct.DateTime.Length - 1;
-							}
-							else
-							{
-								findParametrsStruct.FindEventResultOffset--;
-							}
+							findParametrsStruct.FindEventResultOffset--;
 						}
 					}
-					currentOffset = findParametrsStruct.FindEventResultOffset;
 				}
-				finally
-				{
-					if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-				} 
+				currentOffset = findParametrsStruct.FindEventResultOffset;
 			}
 			#endregion
 
@@ -2395,41 +1981,23 @@ namespace ArchiveViewer
 			#region Если значение найдено
 			if (resultFoundFlag == 1)
 			{
+				lock (lockFindParametrs)
 				{
-					object  lock_ = lockFindParametrs;
-					bool __lockWasTaken = false;
-					try
-					{
-						System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-						findParametrsStruct.SuccessFindFlag = 1;
-						findParametrsStruct.FindResultType = 2;
-						findParametrsStruct.FindEventResultOffset = currentOffset;
-						findParametrsStruct.FindEventResultChannelIndex = findEvent.ChannelIndex;
-						findParametrsStruct.FindEventResultDirection = findEvent.Direction;
-						findParametrsStruct.FindEventResultEvent = findEvent.Event;
-					}
-					finally
-					{
-						if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-					} 
+					findParametrsStruct.SuccessFindFlag = 1;
+					findParametrsStruct.FindResultType = 2;
+					findParametrsStruct.FindEventResultOffset = currentOffset;
+					findParametrsStruct.FindEventResultChannelIndex = findEvent.ChannelIndex;
+					findParametrsStruct.FindEventResultDirection = findEvent.Direction;
+					findParametrsStruct.FindEventResultEvent = findEvent.Event;
 				}
 
 				DateTime localDatetime = archiveStruct.DateTime[currentOffset];
 				DateTime currentXMin;
 				DateTime currentXMax;
+				lock (lockChartArchiveParametrs)
 				{
-					object  lock_ = lockChartArchiveParametrs;
-					bool __lockWasTaken = false;
-					try
-					{
-						System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-						currentXMin = Main.currentXMin;
-						currentXMax = Main.currentXMax;
-					}
-					finally
-					{
-						if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-					} 
+					currentXMin = Main.currentXMin;
+					currentXMax = Main.currentXMax;
 				}
 
 				TimeSpan span = currentXMax - currentXMin;
@@ -2452,19 +2020,10 @@ namespace ArchiveViewer
 						localXMax = archiveStruct.DateTime[archiveStruct.DateTime.Length - 1];
 						localXMin = localXMax.Subtract(TimeSpan.FromSeconds(currentSeconds));
 					}
+					lock (lockChartArchiveParametrs)
 					{
-						object  lock_ = lockChartArchiveParametrs;
-						bool __lockWasTaken = false;
-						try
-						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							newXMin = localXMin;
-							newXMax = localXMax;
-						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						newXMin = localXMin;
+						newXMax = localXMax;
 					}
 					xscrollEvent.Set();
 				}
@@ -2485,35 +2044,17 @@ namespace ArchiveViewer
 				Interface.waitScreenThreadClose.WaitOne(TimeSpan.FromSeconds(5));
 				if (findEvent.Direction == 0)
 				{
+					lock (lockFindParametrs)
 					{
-						object  lock_ = lockFindParametrs;
-						bool __lockWasTaken = false;
-						try
-						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							findParametrsStruct.FindEventResultOffset = 0;
-						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						findParametrsStruct.FindEventResultOffset = 0;
 					}
 					Interface.MessageBoxFunc(Form1.SelfRef, "Поиск достиг конца архива", "Внимание");
 				}
 				else
 				{
+					lock (lockFindParametrs)
 					{
-						object  lock_ = lockFindParametrs;
-						bool __lockWasTaken = false;
-						try
-						{
-							System.Threading.Monitor.Enter(lock_, ref __lockWasTaken);
-							findParametrsStruct.FindEventResultOffset = archiveStruct.DateTime.Length - 1;
-						}
-						finally
-						{
-							if (__lockWasTaken) System.Threading.Monitor.Exit(lock_);
-						} 
+						findParametrsStruct.FindEventResultOffset = archiveStruct.DateTime.Length - 1;
 					}
 					Interface.MessageBoxFunc(Form1.SelfRef, "Поиск достиг начала архива", "Внимание");
 				}
