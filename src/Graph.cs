@@ -8,11 +8,11 @@ using System.Windows.Forms;
 namespace ArchiveViewer {
 	public static class Graph {
 
-		private const int CHARTAREA_LEFT_PADDING = 100;
-		private const int CHARTAREA_RIGHT_PADDING = 25;
-		private const int CHARTAREA_TOP_PADDING = 15;
+		public const int CHARTAREA_LEFT_PADDING = 100;
+		public const int CHARTAREA_RIGHT_PADDING = 25;
+		public const int CHARTAREA_TOP_PADDING = 15;
 
-		private const int CHARTAREA_BOTTOM_PADDING = 65;
+		public const int CHARTAREA_BOTTOM_PADDING = 65;
 
 		public const int CHARTAREA_MIN_WIDTH = 890;
 
@@ -224,17 +224,17 @@ namespace ArchiveViewer {
 				g.FillRectangle(chartAreaBackgroundBrush, chartAreaRectangle);
 
 				//Рисование координатной сетки
-				Point[] axisPoints = new Point[]{new Point(), new Point(), new Point(), new Point()}; Single conditionYX, conditionXY;
-				conditionYX = chartAreaRectangle.Width / (Single)10;
-				conditionXY = (chartAreaRectangle.Height - CHARTAREA_BOTTOM_PADDING) / (Single)10;
+				Point[] axisPoints = new Point[]{new Point(), new Point(), new Point(), new Point()}; Single gridStepX, gridStepY;
+				gridStepX = chartAreaRectangle.Width / (Single)10;
+				gridStepY = (chartAreaRectangle.Height - CHARTAREA_BOTTOM_PADDING) / (Single)10;
 				axisPoints[0].X = chartAreaRectangle.X - 5;
 				axisPoints[1].X = chartAreaRectangle.X + chartAreaRectangle.Width;
 				axisPoints[2].Y = chartAreaRectangle.Y;
 				axisPoints[3].Y = chartAreaRectangle.Y + chartAreaRectangle.Height + 5;
 				for (Int32 i = 1; i <= 10; i++) {
-					axisPoints[1].Y = axisPoints[0].Y = (Int32)(chartAreaRectangle.Y + (chartAreaRectangle.Height - CHARTAREA_BOTTOM_PADDING) - conditionXY * i);
+					axisPoints[1].Y = axisPoints[0].Y = (Int32)(chartAreaRectangle.Y + (chartAreaRectangle.Height - CHARTAREA_BOTTOM_PADDING) - gridStepY * i);
 					g.DrawLine(gridPen, axisPoints[0], axisPoints[1]);
-					axisPoints[3].X = axisPoints[2].X = (Int32)(chartAreaRectangle.X + conditionYX * i);
+					axisPoints[3].X = axisPoints[2].X = (Int32)(chartAreaRectangle.X + gridStepX * i);
 					g.DrawLine(gridPen, axisPoints[2], axisPoints[3]);
 				}
 				axisPoints[0].X = chartAreaRectangle.X;
@@ -244,9 +244,9 @@ namespace ArchiveViewer {
 				for (Int32 i = 0; i < 10; i++) {
 					for (Int32 j = 1; j < 3; j++) {
 						axisPoints[1].Y = axisPoints[0].Y = (Int32)(chartAreaRectangle.Y + (chartAreaRectangle.Height - CHARTAREA_BOTTOM_PADDING) -
-							conditionXY * (i + 0.33 * j));
+							gridStepY * (i + 0.33 * j));
 						g.DrawLine(backgroundPen, axisPoints[0], axisPoints[1]);
-						axisPoints[3].X = axisPoints[2].X = (Int32)(chartAreaRectangle.X + conditionYX * (i + 0.33 * j));
+						axisPoints[3].X = axisPoints[2].X = (Int32)(chartAreaRectangle.X + gridStepX * (i + 0.33 * j));
 						g.DrawLine(backgroundPen, axisPoints[2], axisPoints[3]);
 					}
 				}
@@ -276,7 +276,7 @@ namespace ArchiveViewer {
 				axisPoints[3].Y = chartAreaRectangle.Y + chartAreaRectangle.Height;
 				for (Int32 i = 0; i < 10; i++) {
 					for (Int32 j = 1; j < 10; j++) {
-						axisPoints[3].X = axisPoints[2].X = (Int32)(chartAreaRectangle.X + conditionYX * i + conditionYX / 10 * j);
+						axisPoints[3].X = axisPoints[2].X = (Int32)(chartAreaRectangle.X + gridStepX * i + gridStepX / 10 * j);
 						g.DrawLine(backgroundPen, axisPoints[2], axisPoints[3]);
 					}
 				}
@@ -313,9 +313,9 @@ namespace ArchiveViewer {
 					Int32 stringValueWidth = (Int32)g.MeasureString(value.ToString("F3", CultureInfo.InvariantCulture), f).Width;
 					Int32 stringDateWidth = (Int32)g.MeasureString(dt.ToString("dd.MM.yy\nHH:mm:ss", CultureInfo.InvariantCulture), f).Width;
 					g.DrawString(dt.ToString("dd.MM.yy\nHH:mm:ss", CultureInfo.InvariantCulture), f, foreColorBrush, chartAreaRectangle.X - stringDateWidth / 2 +
-						conditionYX * i, chartAreaRectangle.Y + chartAreaRectangle.Height + 13);
+						gridStepX * i, chartAreaRectangle.Y + chartAreaRectangle.Height + 13);
 					g.DrawString(value.ToString("F3", CultureInfo.InvariantCulture), f, foreColorBrush, chartAreaRectangle.X -
-						stringValueWidth - 5, chartAreaRectangle.Y + chartAreaRectangle.Height - conditionXY * i - 72);
+						stringValueWidth - 5, chartAreaRectangle.Y + chartAreaRectangle.Height - gridStepY * i - 72);
 				}
 
 				//Рисование подписей уставок
@@ -504,8 +504,8 @@ namespace ArchiveViewer {
 
 							if (setpointPointSeries[dStruct.activeChannelIndex][i + 1].EmptyFlag != 0) continue;
 
-							Byte set1 = (Byte)((((Byte)(setpointPointSeries[dStruct.activeChannelIndex][i].Setpoint) >> setpointType) & 1));
-							Byte set2 = (Byte)((((Byte)(setpointPointSeries[dStruct.activeChannelIndex][i + 1].Setpoint) >> setpointType) & 1));
+							Byte set1 = (Byte)((setpointPointSeries[dStruct.activeChannelIndex][i].Setpoint >> setpointType) & 1);
+							Byte set2 = (Byte)((setpointPointSeries[dStruct.activeChannelIndex][i + 1].Setpoint >> setpointType) & 1);
 							setpointOffset1.X = (Int32)(chartAreaRectangle.X + chartAreaRectangle.Width * (setpointPointSeries[dStruct.activeChannelIndex][i].DateTime.ToOADate() - viewXMin) / (viewXMax - viewXMin));
 							setpointOffset2.X = (Int32)(chartAreaRectangle.X + chartAreaRectangle.Width * (setpointPointSeries[dStruct.activeChannelIndex][i + 1].DateTime.ToOADate() - viewXMin) / (viewXMax - viewXMin));
 							if (set1 == 0 && set2 == 0) { //Рисуем горизонтальную линию
@@ -626,24 +626,24 @@ namespace ArchiveViewer {
 
 								SolidBrush findBrush = new SolidBrush(Interface.whiteColor);
 								Pen findPen = new Pen(findBrush, 1);
-								Double conditionalValue = (Double)(chartAreaRectangle.X + chartAreaRectangle.Width *
+								Double findXPosition = (chartAreaRectangle.X + chartAreaRectangle.Width *
 									(findParametrsStruct.FindDateTime.ToOADate() - viewXMin) / (viewXMax - viewXMin));
-								g1.DrawLine(findPen, (Int32)(conditionalValue), chartAreaRectangle.Y - 6,
-									(Int32)(conditionalValue), chartAreaRectangle.Y + chartAreaRectangle.Height + 6);
-								g1.DrawLine(findPen, (Int32)(conditionalValue - 6), chartAreaRectangle.Y - 6,
-									(Int32)(conditionalValue + 6), chartAreaRectangle.Y - 6);
-								g1.DrawLine(findPen, (Int32)(conditionalValue - 4), chartAreaRectangle.Y - 4,
-									(Int32)(conditionalValue + 4), chartAreaRectangle.Y - 4);
-								g1.DrawLine(findPen, (Int32)(conditionalValue - 2), chartAreaRectangle.Y - 2,
-									(Int32)(conditionalValue + 2), chartAreaRectangle.Y - 2);
-								g1.DrawLine(findPen, (Int32)(conditionalValue - 6), chartAreaRectangle.Y +
-									chartAreaRectangle.Height + 6, (Int32)(conditionalValue + 6), chartAreaRectangle.Y +
+								g1.DrawLine(findPen, (Int32)(findXPosition), chartAreaRectangle.Y - 6,
+									(Int32)(findXPosition), chartAreaRectangle.Y + chartAreaRectangle.Height + 6);
+								g1.DrawLine(findPen, (Int32)(findXPosition - 6), chartAreaRectangle.Y - 6,
+									(Int32)(findXPosition + 6), chartAreaRectangle.Y - 6);
+								g1.DrawLine(findPen, (Int32)(findXPosition - 4), chartAreaRectangle.Y - 4,
+									(Int32)(findXPosition + 4), chartAreaRectangle.Y - 4);
+								g1.DrawLine(findPen, (Int32)(findXPosition - 2), chartAreaRectangle.Y - 2,
+									(Int32)(findXPosition + 2), chartAreaRectangle.Y - 2);
+								g1.DrawLine(findPen, (Int32)(findXPosition - 6), chartAreaRectangle.Y +
+									chartAreaRectangle.Height + 6, (Int32)(findXPosition + 6), chartAreaRectangle.Y +
 									chartAreaRectangle.Height + 6);
-								g1.DrawLine(findPen, (Int32)(conditionalValue - 4), chartAreaRectangle.Y +
-									chartAreaRectangle.Height + 4, (Int32)(conditionalValue + 4), chartAreaRectangle.Y +
+								g1.DrawLine(findPen, (Int32)(findXPosition - 4), chartAreaRectangle.Y +
+									chartAreaRectangle.Height + 4, (Int32)(findXPosition + 4), chartAreaRectangle.Y +
 									chartAreaRectangle.Height + 4);
-								g1.DrawLine(findPen, (Int32)(conditionalValue - 2), chartAreaRectangle.Y +
-									chartAreaRectangle.Height + 2, (Int32)(conditionalValue + 2), chartAreaRectangle.Y +
+								g1.DrawLine(findPen, (Int32)(findXPosition - 2), chartAreaRectangle.Y +
+									chartAreaRectangle.Height + 2, (Int32)(findXPosition + 2), chartAreaRectangle.Y +
 									chartAreaRectangle.Height + 2);
 								findBrush.Dispose();
 								findPen.Dispose();
@@ -690,23 +690,23 @@ namespace ArchiveViewer {
 									dStruct.channelEnabled[Main.archiveStruct.ChannelStructs[findParametrsStruct.FindEventResultChannelIndex].ChannelNumber] == 1) {
 									SolidBrush findBrush = new SolidBrush(Interface.whiteColor);
 									Pen findPen = new Pen(findBrush, 1);
-									Double conditionalValue = chartAreaRectangle.X + chartAreaRectangle.Width * (dt.ToOADate() - viewXMin) / (viewXMax - viewXMin);
-									g1.DrawLine(findPen, (Int32)(conditionalValue), chartAreaRectangle.Y - 6,
-										(Int32)(conditionalValue), chartAreaRectangle.Y + chartAreaRectangle.Height + 6);
-									g1.DrawLine(findPen, (Int32)(conditionalValue - 6), chartAreaRectangle.Y - 6,
-										(Int32)(conditionalValue + 6), chartAreaRectangle.Y - 6);
-									g1.DrawLine(findPen, (Int32)(conditionalValue - 4), chartAreaRectangle.Y - 4,
-										(Int32)(conditionalValue + 4), chartAreaRectangle.Y - 4);
-									g1.DrawLine(findPen, (Int32)(conditionalValue - 2), chartAreaRectangle.Y - 2,
-										(Int32)(conditionalValue + 2), chartAreaRectangle.Y - 2);
-									g1.DrawLine(findPen, (Int32)(conditionalValue - 6), chartAreaRectangle.Y +
-										chartAreaRectangle.Height + 6, (Int32)(conditionalValue + 6), chartAreaRectangle.Y +
+									Double findXPosition = chartAreaRectangle.X + chartAreaRectangle.Width * (dt.ToOADate() - viewXMin) / (viewXMax - viewXMin);
+									g1.DrawLine(findPen, (Int32)(findXPosition), chartAreaRectangle.Y - 6,
+										(Int32)(findXPosition), chartAreaRectangle.Y + chartAreaRectangle.Height + 6);
+									g1.DrawLine(findPen, (Int32)(findXPosition - 6), chartAreaRectangle.Y - 6,
+										(Int32)(findXPosition + 6), chartAreaRectangle.Y - 6);
+									g1.DrawLine(findPen, (Int32)(findXPosition - 4), chartAreaRectangle.Y - 4,
+										(Int32)(findXPosition + 4), chartAreaRectangle.Y - 4);
+									g1.DrawLine(findPen, (Int32)(findXPosition - 2), chartAreaRectangle.Y - 2,
+										(Int32)(findXPosition + 2), chartAreaRectangle.Y - 2);
+									g1.DrawLine(findPen, (Int32)(findXPosition - 6), chartAreaRectangle.Y +
+										chartAreaRectangle.Height + 6, (Int32)(findXPosition + 6), chartAreaRectangle.Y +
 										chartAreaRectangle.Height + 6);
-									g1.DrawLine(findPen, (Int32)(conditionalValue - 4), chartAreaRectangle.Y +
-										chartAreaRectangle.Height + 4, (Int32)(conditionalValue + 4), chartAreaRectangle.Y +
+									g1.DrawLine(findPen, (Int32)(findXPosition - 4), chartAreaRectangle.Y +
+										chartAreaRectangle.Height + 4, (Int32)(findXPosition + 4), chartAreaRectangle.Y +
 										chartAreaRectangle.Height + 4);
-									g1.DrawLine(findPen, (Int32)(conditionalValue - 2), chartAreaRectangle.Y +
-										chartAreaRectangle.Height + 2, (Int32)(conditionalValue + 2), chartAreaRectangle.Y +
+									g1.DrawLine(findPen, (Int32)(findXPosition - 2), chartAreaRectangle.Y +
+										chartAreaRectangle.Height + 2, (Int32)(findXPosition + 2), chartAreaRectangle.Y +
 										chartAreaRectangle.Height + 2);
 									findBrush.Dispose();
 									findPen.Dispose();
@@ -769,8 +769,8 @@ namespace ArchiveViewer {
 		{
 			Bitmap curBitmap;
 			Graphics g;
-			Double xRange = viewXMin.ToOADate(), xMax = viewXMax.ToOADate();
-			Int32[] conditionX = new Int32[2];
+			Double xMin = viewXMin.ToOADate(), xMax = viewXMax.ToOADate();
+			Int32[] cursorXOffset = new Int32[2];
 			
 			Byte form13ShowFlag;
 			Main.FindParametrsStruct findParametrsStruct;
@@ -797,13 +797,13 @@ namespace ArchiveViewer {
 					if (dateTimeCursorPosition[i] >= viewXMin && dateTimeCursorPosition[i] <= viewXMax) {
 						SolidBrush cursorBrush = new SolidBrush(cursorColor[i]);
 						Pen cursorPen = new Pen(cursorBrush, 1);
-						conditionX[i] = (Int32)(chartAreaRectangle.X + chartAreaRectangle.Width *
-							(dateTimeCursorPosition[i].ToOADate() - xRange) / (xMax - xRange));
-						g.DrawLine(cursorPen, conditionX[i], rectangle.Y, conditionX[i], rectangle.Y + rectangle.Height);
-						g.FillPolygon(cursorBrush, new Point[]{new Point(conditionX[i] - 5, rectangle.Y - 5), new Point(conditionX[i], rectangle.Y),
-							new Point(conditionX[i] + 5, rectangle.Y - 5)});
-						g.FillPolygon(cursorBrush, new Point[]{new Point(conditionX[i] - 5, rectangle.Y + rectangle.Height + 5),
-							new Point(conditionX[i], rectangle.Y + rectangle.Height), new Point(conditionX[i] + 5, rectangle.Y + rectangle.Height + 5)});
+						cursorXOffset[i] = (Int32)(chartAreaRectangle.X + chartAreaRectangle.Width *
+							(dateTimeCursorPosition[i].ToOADate() - xMin) / (xMax - xMin));
+						g.DrawLine(cursorPen, cursorXOffset[i], rectangle.Y, cursorXOffset[i], rectangle.Y + rectangle.Height);
+						g.FillPolygon(cursorBrush, new Point[]{new Point(cursorXOffset[i] - 5, rectangle.Y - 5), new Point(cursorXOffset[i], rectangle.Y),
+							new Point(cursorXOffset[i] + 5, rectangle.Y - 5)});
+						g.FillPolygon(cursorBrush, new Point[]{new Point(cursorXOffset[i] - 5, rectangle.Y + rectangle.Height + 5),
+							new Point(cursorXOffset[i], rectangle.Y + rectangle.Height), new Point(cursorXOffset[i] + 5, rectangle.Y + rectangle.Height + 5)});
 						cursorBrush.Dispose(); cursorPen.Dispose();
 					}
 				if (form13ShowFlag == 1 && findParametrsStruct.SuccessFindFlag == 1) {
@@ -813,24 +813,24 @@ namespace ArchiveViewer {
 
 							SolidBrush findBrush = new SolidBrush(Interface.whiteColor);
 							Pen findPen = new Pen(findBrush, 1);
-							Double conditionalValue = (Double)(chartAreaRectangle.X + chartAreaRectangle.Width *
-								(findParametrsStruct.FindDateTime.ToOADate() - xRange) / (xMax - xRange));
-							g.DrawLine(findPen, (Int32)(conditionalValue), chartAreaRectangle.Y - 6,
-								(Int32)(conditionalValue), chartAreaRectangle.Y + chartAreaRectangle.Height + 6);
-							g.DrawLine(findPen, (Int32)(conditionalValue - 6), chartAreaRectangle.Y - 6,
-								(Int32)(conditionalValue + 6), chartAreaRectangle.Y - 6);
-							g.DrawLine(findPen, (Int32)(conditionalValue - 4), chartAreaRectangle.Y - 4,
-								(Int32)(conditionalValue + 4), chartAreaRectangle.Y - 4);
-							g.DrawLine(findPen, (Int32)(conditionalValue - 2), chartAreaRectangle.Y - 2,
-								(Int32)(conditionalValue + 2), chartAreaRectangle.Y - 2);
-							g.DrawLine(findPen, (Int32)(conditionalValue - 6), chartAreaRectangle.Y +
-								chartAreaRectangle.Height + 6, (Int32)(conditionalValue + 6), chartAreaRectangle.Y +
+							Double findXPosition = (chartAreaRectangle.X + chartAreaRectangle.Width *
+								(findParametrsStruct.FindDateTime.ToOADate() - xMin) / (xMax - xMin));
+							g.DrawLine(findPen, (Int32)(findXPosition), chartAreaRectangle.Y - 6,
+								(Int32)(findXPosition), chartAreaRectangle.Y + chartAreaRectangle.Height + 6);
+							g.DrawLine(findPen, (Int32)(findXPosition - 6), chartAreaRectangle.Y - 6,
+								(Int32)(findXPosition + 6), chartAreaRectangle.Y - 6);
+							g.DrawLine(findPen, (Int32)(findXPosition - 4), chartAreaRectangle.Y - 4,
+								(Int32)(findXPosition + 4), chartAreaRectangle.Y - 4);
+							g.DrawLine(findPen, (Int32)(findXPosition - 2), chartAreaRectangle.Y - 2,
+								(Int32)(findXPosition + 2), chartAreaRectangle.Y - 2);
+							g.DrawLine(findPen, (Int32)(findXPosition - 6), chartAreaRectangle.Y +
+								chartAreaRectangle.Height + 6, (Int32)(findXPosition + 6), chartAreaRectangle.Y +
 								chartAreaRectangle.Height + 6);
-							g.DrawLine(findPen, (Int32)(conditionalValue - 4), chartAreaRectangle.Y +
-								chartAreaRectangle.Height + 4, (Int32)(conditionalValue + 4), chartAreaRectangle.Y +
+							g.DrawLine(findPen, (Int32)(findXPosition - 4), chartAreaRectangle.Y +
+								chartAreaRectangle.Height + 4, (Int32)(findXPosition + 4), chartAreaRectangle.Y +
 								chartAreaRectangle.Height + 4);
-							g.DrawLine(findPen, (Int32)(conditionalValue - 2), chartAreaRectangle.Y +
-								chartAreaRectangle.Height + 2, (Int32)(conditionalValue + 2), chartAreaRectangle.Y +
+							g.DrawLine(findPen, (Int32)(findXPosition - 2), chartAreaRectangle.Y +
+								chartAreaRectangle.Height + 2, (Int32)(findXPosition + 2), chartAreaRectangle.Y +
 								chartAreaRectangle.Height + 2);
 							findBrush.Dispose();
 							findPen.Dispose();
@@ -851,7 +851,7 @@ namespace ArchiveViewer {
 									SolidBrush findBrush = new SolidBrush(Interface.whiteColor);
 									Pen findPen = new Pen(findBrush, 1);
 									Point findPosition = new Point();
-									findPosition.X = (Int32)(chartAreaRectangle.X + chartAreaRectangle.Width * (dt.ToOADate() - xRange) / (xMax - xRange));
+									findPosition.X = (Int32)(chartAreaRectangle.X + chartAreaRectangle.Width * (dt.ToOADate() - xMin) / (xMax - xMin));
 									findPosition.Y = (Int32)(chartAreaRectangle.Y + (chartAreaRectangle.Height - CHARTAREA_BOTTOM_PADDING) *
 										(viewYMax - value) / (viewYMax - viewYMin));
 									g.FillRectangle(findBrush, findPosition.X - 10, findPosition.Y - 32, 21, 20);
@@ -885,23 +885,23 @@ namespace ArchiveViewer {
 								channelEnabled == 1) {
 								SolidBrush findBrush = new SolidBrush(Interface.whiteColor);
 								Pen findPen = new Pen(findBrush, 1);
-								Double conditionalValue = chartAreaRectangle.X + chartAreaRectangle.Width * (dt.ToOADate() - xRange) / (xMax - xRange);
-								g.DrawLine(findPen, (Int32)(conditionalValue), chartAreaRectangle.Y - 6,
-									(Int32)(conditionalValue), chartAreaRectangle.Y + chartAreaRectangle.Height + 6);
-								g.DrawLine(findPen, (Int32)(conditionalValue - 6), chartAreaRectangle.Y - 6,
-									(Int32)(conditionalValue + 6), chartAreaRectangle.Y - 6);
-								g.DrawLine(findPen, (Int32)(conditionalValue - 4), chartAreaRectangle.Y - 4,
-									(Int32)(conditionalValue + 4), chartAreaRectangle.Y - 4);
-								g.DrawLine(findPen, (Int32)(conditionalValue - 2), chartAreaRectangle.Y - 2,
-									(Int32)(conditionalValue + 2), chartAreaRectangle.Y - 2);
-								g.DrawLine(findPen, (Int32)(conditionalValue - 6), chartAreaRectangle.Y +
-									chartAreaRectangle.Height + 6, (Int32)(conditionalValue + 6), chartAreaRectangle.Y +
+								Double findXPosition = chartAreaRectangle.X + chartAreaRectangle.Width * (dt.ToOADate() - xMin) / (xMax - xMin);
+								g.DrawLine(findPen, (Int32)(findXPosition), chartAreaRectangle.Y - 6,
+									(Int32)(findXPosition), chartAreaRectangle.Y + chartAreaRectangle.Height + 6);
+								g.DrawLine(findPen, (Int32)(findXPosition - 6), chartAreaRectangle.Y - 6,
+									(Int32)(findXPosition + 6), chartAreaRectangle.Y - 6);
+								g.DrawLine(findPen, (Int32)(findXPosition - 4), chartAreaRectangle.Y - 4,
+									(Int32)(findXPosition + 4), chartAreaRectangle.Y - 4);
+								g.DrawLine(findPen, (Int32)(findXPosition - 2), chartAreaRectangle.Y - 2,
+									(Int32)(findXPosition + 2), chartAreaRectangle.Y - 2);
+								g.DrawLine(findPen, (Int32)(findXPosition - 6), chartAreaRectangle.Y +
+									chartAreaRectangle.Height + 6, (Int32)(findXPosition + 6), chartAreaRectangle.Y +
 									chartAreaRectangle.Height + 6);
-								g.DrawLine(findPen, (Int32)(conditionalValue - 4), chartAreaRectangle.Y +
-									chartAreaRectangle.Height + 4, (Int32)(conditionalValue + 4), chartAreaRectangle.Y +
+								g.DrawLine(findPen, (Int32)(findXPosition - 4), chartAreaRectangle.Y +
+									chartAreaRectangle.Height + 4, (Int32)(findXPosition + 4), chartAreaRectangle.Y +
 									chartAreaRectangle.Height + 4);
-								g.DrawLine(findPen, (Int32)(conditionalValue - 2), chartAreaRectangle.Y +
-									chartAreaRectangle.Height + 2, (Int32)(conditionalValue + 2), chartAreaRectangle.Y +
+								g.DrawLine(findPen, (Int32)(findXPosition - 2), chartAreaRectangle.Y +
+									chartAreaRectangle.Height + 2, (Int32)(findXPosition + 2), chartAreaRectangle.Y +
 									chartAreaRectangle.Height + 2);
 								findBrush.Dispose();
 								findPen.Dispose();
@@ -932,11 +932,11 @@ namespace ArchiveViewer {
 				viewYMin = Main.currentYMin;
 				viewYMax = Main.currentYMax;
 			}
-			Rectangle chartAreaRectangle2;
-			lock (lockChart) chartAreaRectangle2 = chartAreaRectangle;
+			Rectangle chartArea;
+			lock (lockChart) chartArea = chartAreaRectangle;
 			
-			Byte f_EnableXZoomIn = 0;
-			Byte f_EnableYZoomIn = 0;
+			Byte xZoomInLimit = 0;
+			Byte yZoomInLimit = 0;
 
 			Main.ZoomHistoryStruct zoomHistoryStruct = new Main.ZoomHistoryStruct();
 			zoomHistoryStruct.xMax = viewXMax;
@@ -952,27 +952,27 @@ namespace ArchiveViewer {
 					Main.newXMax = Main.archiveStruct.DateTime[Main.archiveStruct.DateTime.Length - 1];
 					Main.newXMin = Main.archiveStruct.DateTime[0];
 				}
-				f_EnableXZoomIn = 1;
+				xZoomInLimit = 1;
 			}
 			else if ((Int32)(viewXMax - viewXMin).TotalSeconds > CHARTAREA_MIN_WIDTH * Main.archiveStruct.Interval) {
 				lock (Main.lockChartArchiveParametrs) {
 					Main.newXMax = viewXMax;
 					Main.newXMin = viewXMin;
 				}
-				f_EnableXZoomIn = 0;
+				xZoomInLimit = 0;
 			} else {
 				if (viewXMin.AddSeconds(CHARTAREA_MIN_WIDTH * Main.archiveStruct.Interval) <=
 					Main.archiveStruct.DateTime[Main.archiveStruct.DateTime.Length - 1])
 					viewXMax = viewXMin.AddSeconds(CHARTAREA_MIN_WIDTH * Main.archiveStruct.Interval);
 				else {
 					viewXMax = Main.archiveStruct.DateTime[Main.archiveStruct.DateTime.Length - 1];
-					viewXMin = viewXMax.Subtract(TimeSpan.FromSeconds(chartAreaRectangle2.Width * Main.archiveStruct.Interval));
+					viewXMin = viewXMax.Subtract(TimeSpan.FromSeconds(chartArea.Width * Main.archiveStruct.Interval));
 				}
 				lock (Main.lockChartArchiveParametrs) {
 					Main.newXMax = viewXMax;
 					Main.newXMin = viewXMin;
 				}
-				f_EnableXZoomIn = 1;
+				xZoomInLimit = 1;
 			}
 
 
@@ -980,11 +980,11 @@ namespace ArchiveViewer {
 			viewYMin = viewYMin + viewRatioRange;
 			viewYMax = viewYMax - viewRatioRange;
 			if (viewYMax - viewYMin >= 0.1f)
-				f_EnableYZoomIn = 0;
+				yZoomInLimit = 0;
 			else {
 				if (viewYMin + 0.1f <= 1) viewYMax = viewYMin + 0.1f;
-				else { viewYMax = 1; viewYMin = (Single)0.9; }
-				f_EnableYZoomIn = 1;
+				else { viewYMax = 1; viewYMin = 0.9f; }
+				yZoomInLimit = 1;
 			}
 			lock (Main.lockChartArchiveParametrs) {
 				Main.newYMax = viewYMax;
@@ -992,7 +992,7 @@ namespace ArchiveViewer {
 			}
 			Main.zoomEvent.Set();
 			lock(Main.lockZoomHistoryList) Main.zoomHistoryList.Add(zoomHistoryStruct);
-				if (f_EnableXZoomIn == 1 && f_EnableYZoomIn == 1 ) {
+				if (xZoomInLimit == 1 && yZoomInLimit == 1 ) {
 					Form1.SelfRef.увеличитьToolStripMenuItem.Enabled = Form1.SelfRef.toolStripButton7.Enabled = false;
 				}
 				Form1.SelfRef.toolStripButton12.Enabled = Form1.SelfRef.toolStripButton8.Enabled = true;
@@ -1077,15 +1077,15 @@ namespace ArchiveViewer {
 		public static void graphChart_MouseDown(Object sender, MouseEventArgs e) {
 			if (e.Button != MouseButtons.Left) return;
 			Point mousePosition = new Point(e.X, e.Y);
-			Rectangle chartAreaRectangle1, hscrollRectangle, vscrollRectangle;
+			Rectangle chartArea, hscrollRectangle, vscrollRectangle;
 			Byte archiveMode;
 			Byte xZoomFlag, yZoomFlag;
 			lock (Main.lockArchiveMode) archiveMode = Main.archiveMode;
 			DateTime[] cursorDateTimePosition = new DateTime[2];
 			DateTime xMax, xMin;
-			Int32[] conditionalValue = new Int32[2];
+			Int32[] cursorXOffset = new Int32[2];
 			lock (lockChart) {
-				chartAreaRectangle1 = chartAreaRectangle;
+				chartArea = chartAreaRectangle;
 				hscrollRectangle = Graph.hscrollRectangle;
 				vscrollRectangle = Graph.vscrollRectangle;
 				xZoomFlag = Graph.xZoomFlag;
@@ -1098,13 +1098,13 @@ namespace ArchiveViewer {
 			}
 			for (Byte i = 0; i < 2; i++)
 				if (cursorDateTimePosition[i] >= xMin && cursorDateTimePosition[i] <= xMax)
-					conditionalValue[i] = (Int32)(chartAreaRectangle1.X + chartAreaRectangle1.Width *
+					cursorXOffset[i] = (Int32)(chartArea.X + chartArea.Width *
 						(cursorDateTimePosition[i].ToOADate() - xMin.ToOADate()) / (xMax.ToOADate() - xMin.ToOADate()));
-				else conditionalValue[i] = Int32.MaxValue / 2;
+				else cursorXOffset[i] = Int32.MaxValue / 2;
 			if (xZoomFlag == 1 && mousePosition.Y >= hscrollRectangle.Y && mousePosition.Y <= hscrollRectangle.Y + hscrollRectangle.Height &&
 				mousePosition.X >= hscrollRectangle.X && mousePosition.X <= hscrollRectangle.X + hscrollRectangle.Width) {
-				if (mousePosition.Y < chartAreaRectangle1.Y - 3 && Math.Abs(mousePosition.X - conditionalValue[0]) > 5 &&
-					Math.Abs(mousePosition.X - conditionalValue[1]) > 5) {
+				if (mousePosition.Y < chartArea.Y - 3 && Math.Abs(mousePosition.X - cursorXOffset[0]) > 5 &&
+					Math.Abs(mousePosition.X - cursorXOffset[1]) > 5) {
 					thumbTrackerXMouseMove.Set();
 					DateTime minXValue = Main.archiveStruct.DateTime[0],
 						maxXValue = Main.archiveStruct.DateTime[Main.archiveStruct.DateTime.Length - 1];
@@ -1143,9 +1143,9 @@ namespace ArchiveViewer {
 				return;
 			}
 			if (archiveMode == 1) {
-				if (mousePosition.Y < chartAreaRectangle1.Y - 5 || mousePosition.Y > chartAreaRectangle1.Y + chartAreaRectangle1.Height + 5) return;
+				if (mousePosition.Y < chartArea.Y - 5 || mousePosition.Y > chartArea.Y + chartArea.Height + 5) return;
 				for (Byte i = 0; i < 2; i++)
-					if (Math.Abs(mousePosition.X - conditionalValue[i]) <=5) {
+					if (Math.Abs(mousePosition.X - cursorXOffset[i]) <=5) {
 						if (Main.refreshCursorThreadClose.WaitOne(TimeSpan.Zero)) {
 							archiveCursorMouseMove[i].Set();
 							Interface.cursorWaitScreenThreadExit.Reset();
@@ -1157,13 +1157,13 @@ namespace ArchiveViewer {
 					}
 			} else if (archiveMode == 2)
 				if (Form1.SelfRef.toolStripButton7.Enabled) {
-					if (mousePosition.X < chartAreaRectangle1.X) mousePosition.X = chartAreaRectangle1.X;
+					if (mousePosition.X < chartArea.X) mousePosition.X = chartArea.X;
 					else
-						if (mousePosition.X > chartAreaRectangle1.X + chartAreaRectangle1.Width) mousePosition.X = chartAreaRectangle1.X + chartAreaRectangle1.Width;
-					if (mousePosition.Y < chartAreaRectangle1.Y) mousePosition.Y = chartAreaRectangle1.Y;
+						if (mousePosition.X > chartArea.X + chartArea.Width) mousePosition.X = chartArea.X + chartArea.Width;
+					if (mousePosition.Y < chartArea.Y) mousePosition.Y = chartArea.Y;
 					else
-						if (mousePosition.Y > chartAreaRectangle1.Y + chartAreaRectangle1.Height - CHARTAREA_BOTTOM_PADDING)
-							mousePosition.Y = chartAreaRectangle1.Y + chartAreaRectangle1.Height - CHARTAREA_BOTTOM_PADDING;
+						if (mousePosition.Y > chartArea.Y + chartArea.Height - CHARTAREA_BOTTOM_PADDING)
+							mousePosition.Y = chartArea.Y + chartArea.Height - CHARTAREA_BOTTOM_PADDING;
 						zoomPoint[0] = mousePosition;
 				} else return;
 		}
@@ -1175,9 +1175,9 @@ namespace ArchiveViewer {
 			if (thumbTrackerXMouseMove.WaitOne(TimeSpan.Zero) || thumbTrackerYMouseMove.WaitOne(TimeSpan.Zero)) return;
 			Point mousePosition = new Point(e.X, e.Y);
 			Byte archiveMode;
-			Rectangle chartAreaRectangle1;
+			Rectangle chartArea;
 			lock(Main.lockArchiveMode) archiveMode = Main.archiveMode;
-			lock(lockChart) chartAreaRectangle1 = chartAreaRectangle;
+			lock(lockChart) chartArea = chartAreaRectangle;
 			if (archiveMode == 1) {
 				for(Byte i = 0; i < archiveCursorMouseMove.Length; i++)
 					if (archiveCursorMouseMove[i].WaitOne(TimeSpan.Zero)) {
@@ -1194,25 +1194,25 @@ namespace ArchiveViewer {
 							yMax = Main.currentYMax;
 							timeRange = (Main.currentXMax - Main.currentXMin).TotalSeconds;
 						}
-						if (mousePosition.X >= chartAreaRectangle1.X && mousePosition.X <= chartAreaRectangle1.X + chartAreaRectangle1.Width)
-							cursorXPosition[i] = xMin.AddSeconds((Double)(mousePosition.X - chartAreaRectangle1.X) / (Double)chartAreaRectangle1.Width * timeRange);
+						if (mousePosition.X >= chartArea.X && mousePosition.X <= chartArea.X + chartArea.Width)
+							cursorXPosition[i] = xMin.AddSeconds((Double)(mousePosition.X - chartArea.X) / (Double)chartArea.Width * timeRange);
 						else
-							if (mousePosition.X < chartAreaRectangle1.X) cursorXPosition[i] = xMin;
+							if (mousePosition.X < chartArea.X) cursorXPosition[i] = xMin;
 							else cursorXPosition[i] = xMax;
-						DrawCursor(xMin, xMax, yMin, yMax, cursorXPosition, chartAreaRectangle1);
+						DrawCursor(xMin, xMax, yMin, yMax, cursorXPosition, chartArea);
 						lock (Main.lockChartArchiveParametrs) Main.cursorDateTimePosition[i] = cursorXPosition[i];
 						break;
 					}
 			} else if (archiveMode == 2) //Выделение области графика для масштабирования
 				if (Form1.SelfRef.toolStripButton7.Enabled)
 					if (e.Button == MouseButtons.Left) {
-						if (mousePosition.X < chartAreaRectangle1.X) mousePosition.X = chartAreaRectangle1.X;
+						if (mousePosition.X < chartArea.X) mousePosition.X = chartArea.X;
 						else
-							if (mousePosition.X > chartAreaRectangle1.X + chartAreaRectangle1.Width) mousePosition.X = chartAreaRectangle1.X + chartAreaRectangle1.Width;
-						if (mousePosition.Y < chartAreaRectangle1.Y) mousePosition.Y = chartAreaRectangle1.Y;
+							if (mousePosition.X > chartArea.X + chartArea.Width) mousePosition.X = chartArea.X + chartArea.Width;
+						if (mousePosition.Y < chartArea.Y) mousePosition.Y = chartArea.Y;
 						else
-							if (mousePosition.Y > chartAreaRectangle1.Y + chartAreaRectangle1.Height - CHARTAREA_BOTTOM_PADDING)
-								mousePosition.Y = chartAreaRectangle1.Y + chartAreaRectangle1.Height - CHARTAREA_BOTTOM_PADDING;
+							if (mousePosition.Y > chartArea.Y + chartArea.Height - CHARTAREA_BOTTOM_PADDING)
+								mousePosition.Y = chartArea.Y + chartArea.Height - CHARTAREA_BOTTOM_PADDING;
 						zoomPoint[1] = mousePosition;
 						zoomRectangle.Width = Math.Abs(zoomPoint[0].X - zoomPoint[1].X);
 						zoomRectangle.Height = Math.Abs(zoomPoint[0].Y - zoomPoint[1].Y);
@@ -1281,20 +1281,20 @@ namespace ArchiveViewer {
 					if (zoomRectangle.Width != 0 && zoomRectangle.Height != 0) {
 						DateTime xMax, xMin, viewXMax, viewXMin;
 						Single yMax, yMin, viewYMax, viewYMin;
-						Rectangle chartAreaRectangle1;
-						Byte enableXZoomIn = 0, enableYZoomIn = 0;
+						Rectangle chartArea;
+						Byte xZoomInLimit = 0, yZoomInLimit = 0;
 						lock (Main.lockChartArchiveParametrs) {
 							viewXMax = Main.currentXMax; viewXMin = Main.currentXMin;
 							viewYMax = Main.currentYMax; viewYMin = Main.currentYMin;
 						}
-						lock (lockChart) chartAreaRectangle1 = chartAreaRectangle;
+						lock (lockChart) chartArea = chartAreaRectangle;
 						Main.ZoomHistoryStruct zoomHistoryStruct = new Main.ZoomHistoryStruct();
 						zoomHistoryStruct.xMax = viewXMax; zoomHistoryStruct.xMin = viewXMin;
 						zoomHistoryStruct.yMax = viewYMax; zoomHistoryStruct.yMin = viewYMin;
-						if (AxisXValue(zoomRectangle.X, chartAreaRectangle1, viewXMin, viewXMax, out xMin) == 0 &&
-							AxisXValue(zoomRectangle.X + zoomRectangle.Width, chartAreaRectangle1, viewXMin, viewXMax, out xMax) == 0 &&
-							AxisYValue(zoomRectangle.Y, chartAreaRectangle1, viewYMin, viewYMax, out yMin) == 0 &&
-							AxisYValue(zoomRectangle.Y + zoomRectangle.Height, chartAreaRectangle1, viewYMin, viewYMax, out yMax) == 0) {
+						if (AxisXValue(zoomRectangle.X, chartArea, viewXMin, viewXMax, out xMin) == 0 &&
+							AxisXValue(zoomRectangle.X + zoomRectangle.Width, chartArea, viewXMin, viewXMax, out xMax) == 0 &&
+							AxisYValue(zoomRectangle.Y, chartArea, viewYMin, viewYMax, out yMin) == 0 &&
+							AxisYValue(zoomRectangle.Y + zoomRectangle.Height, chartArea, viewYMin, viewYMax, out yMax) == 0) {
 							if (xMin > xMax) {
 								DateTime tempValue = xMin; xMin = xMax; xMax = tempValue;
 							}
@@ -1307,14 +1307,14 @@ namespace ArchiveViewer {
 									Main.newXMax = Main.archiveStruct.DateTime[Main.archiveStruct.DateTime.Length - 1];
 									Main.newXMin = Main.archiveStruct.DateTime[0];
 								}
-								enableXZoomIn = 1;
+								xZoomInLimit = 1;
 							}
 							else if ((Int32)(xMax - xMin).TotalSeconds > CHARTAREA_MIN_WIDTH * Main.archiveStruct.Interval) {
 								lock (Main.lockChartArchiveParametrs) {
 									Main.newXMax = xMax;
 									Main.newXMin = xMin;
 								}
-								enableXZoomIn = 0;
+								xZoomInLimit = 0;
 							} else {
 								if (xMin.AddSeconds(CHARTAREA_MIN_WIDTH * Main.archiveStruct.Interval) <=
 									Main.archiveStruct.DateTime[Main.archiveStruct.DateTime.Length - 1])
@@ -1327,15 +1327,15 @@ namespace ArchiveViewer {
 									Main.newXMax = xMax;
 									Main.newXMin = xMin;
 								}
-								enableXZoomIn = 1;
+								xZoomInLimit = 1;
 							}
 
 							if (yMax - yMin >= 0.1f)
-								enableYZoomIn = 0;
+								yZoomInLimit = 0;
 							else {
 								if (yMin + 0.1f <= 1) yMax = yMin + 0.1f;
-								else { yMax = 1; yMin = (Single)0.9; }
-								enableYZoomIn = 1;
+								else { yMax = 1; yMin = 0.9f; }
+								yZoomInLimit = 1;
 							}
 							lock (Main.lockChartArchiveParametrs) {
 								Main.newYMax = yMax;
@@ -1343,7 +1343,7 @@ namespace ArchiveViewer {
 							}
 							Main.zoomEvent.Set();
 							lock (Main.lockZoomHistoryList) Main.zoomHistoryList.Add(zoomHistoryStruct);
-							if (enableXZoomIn == 1 && enableYZoomIn == 1) {
+							if (xZoomInLimit == 1 && yZoomInLimit == 1) {
 								Form1.SelfRef.увеличитьToolStripMenuItem.Enabled = Form1.SelfRef.toolStripButton7.Enabled = false;
 							}
 							Form1.SelfRef.toolStripButton12.Enabled = Form1.SelfRef.toolStripButton8.Enabled = true;
