@@ -461,10 +461,10 @@ namespace ArchiveViewer
 							newChartValuePoint.DateTime = newChartSetpointPoint.DateTime = pixelDateTime;
 
 							newChartSetpointPoint.EmptyFlag = 1;
-							newChartValuePoint.EmptyFlag = (byte)1;
+							newChartValuePoint.EmptyFlag = 1;
 
 							newChartSetpointPoint.Setpoint = 0;
-							newChartValuePoint.Value = (byte)0;
+							newChartValuePoint.Value = 0;
 
 							valuePointSeries[channelIndex].Add(newChartValuePoint);
 							setpointPointSeries[channelIndex].Add(newChartSetpointPoint);
@@ -475,7 +475,7 @@ namespace ArchiveViewer
 							Graph.SetpointPointStruct newChartSetpointPoint = new Graph.SetpointPointStruct();
 							newChartPoint.DateTime = newChartSetpointPoint.DateTime = pixelDateTime;
 							newChartSetpointPoint.EmptyFlag = 0;
-							newChartPoint.EmptyFlag = (byte)0;
+							newChartPoint.EmptyFlag = 0;
 							newChartPoint.Value = ((maxValue - archiveStruct.ChannelStructs[channelIndex].Min) / (archiveStruct.ChannelStructs[channelIndex].Max - archiveStruct.ChannelStructs[channelIndex].Min));
 							newChartSetpointPoint.Setpoint = setpoint;
 							valuePointSeries[channelIndex].Add(newChartPoint);
@@ -487,8 +487,8 @@ namespace ArchiveViewer
 							Graph.ValuePointStruct newChartValuePoint2 = new Graph.ValuePointStruct();
 
 							newChartValuePoint1.DateTime = newChartValuePoint2.DateTime = pixelDateTime;
-							newChartValuePoint2.EmptyFlag = (byte)0;
-							newChartValuePoint1.EmptyFlag = (byte)0;
+							newChartValuePoint2.EmptyFlag = 0;
+							newChartValuePoint1.EmptyFlag = 0;
 
 							newChartValuePoint1.Value = ((maxValue - archiveStruct.ChannelStructs[channelIndex].Min) / (archiveStruct.ChannelStructs[channelIndex].Max - archiveStruct.ChannelStructs[channelIndex].Min));
 							newChartValuePoint2.Value = ((minValue - archiveStruct.ChannelStructs[channelIndex].Min) / (archiveStruct.ChannelStructs[channelIndex].Max - archiveStruct.ChannelStructs[channelIndex].Min));
@@ -528,11 +528,11 @@ namespace ArchiveViewer
 
 							newChartValuePoint.DateTime = newChartSetpointPoint.DateTime = archiveStruct.DateTime[pointIndex];
 
-							newChartSetpointPoint.EmptyFlag = (byte)1;
-							newChartValuePoint.EmptyFlag = (byte)1;
+							newChartSetpointPoint.EmptyFlag = 1;
+							newChartValuePoint.EmptyFlag = 1;
 
-							newChartSetpointPoint.Setpoint = (byte)0;
-							newChartValuePoint.Value = (byte)0;
+							newChartSetpointPoint.Setpoint = 0;
+							newChartValuePoint.Value = 0;
 
 							valuePointSeries[channelIndex].Add(newChartValuePoint);
 							setpointPointSeries[channelIndex].Add(newChartSetpointPoint);
@@ -544,8 +544,8 @@ namespace ArchiveViewer
 
 							newChartValuePoint.DateTime = newChartSetpointPoint.DateTime = archiveStruct.DateTime[pointIndex];
 
-							newChartSetpointPoint.EmptyFlag = (byte)0;
-							newChartValuePoint.EmptyFlag = (byte)0;
+							newChartSetpointPoint.EmptyFlag = 0;
+							newChartValuePoint.EmptyFlag = 0;
 
 							newChartValuePoint.Value = ((archiveStruct.ChannelStructs[channelIndex].Value[pointIndex] - archiveStruct.ChannelStructs[channelIndex].Min) / (archiveStruct.ChannelStructs[channelIndex].Max - archiveStruct.ChannelStructs[channelIndex].Min));
 							newChartSetpointPoint.Setpoint = archiveStruct.ChannelStructs[channelIndex].SetpointValue[pointIndex];
@@ -562,10 +562,10 @@ namespace ArchiveViewer
 							newChartValuePoint.DateTime = newChartSetpointPoint.DateTime = archiveStruct.DateTime[pointIndex].AddMilliseconds(500);
 
 							newChartSetpointPoint.EmptyFlag = 1;
-							newChartValuePoint.EmptyFlag = (byte)1;
+							newChartValuePoint.EmptyFlag = 1;
 
 							newChartSetpointPoint.Setpoint = 0;
-							newChartValuePoint.Value = (byte)0;
+							newChartValuePoint.Value = 0;
 
 							valuePointSeries[channelIndex].Add(newChartValuePoint);
 							setpointPointSeries[channelIndex].Add(newChartSetpointPoint);
@@ -579,11 +579,11 @@ namespace ArchiveViewer
 
 						newChartValuePoint.DateTime = newChartSetpointPoint.DateTime = archiveStruct.DateTime[pointStopIndex];
 
-						newChartSetpointPoint.EmptyFlag = (byte)1;
-						newChartValuePoint.EmptyFlag = (byte)1;
+						newChartSetpointPoint.EmptyFlag = 1;
+						newChartValuePoint.EmptyFlag = 1;
 
-						newChartSetpointPoint.Setpoint = (byte)0;
-						newChartValuePoint.Value = (byte)0;
+						newChartSetpointPoint.Setpoint = 0;
+						newChartValuePoint.Value = 0;
 
 						valuePointSeries[channelIndex].Add(newChartValuePoint);
 						setpointPointSeries[channelIndex].Add(newChartSetpointPoint);
@@ -595,8 +595,8 @@ namespace ArchiveViewer
 
 						newChartValuePoint.DateTime = newChartSetpointPoint.DateTime = archiveStruct.DateTime[pointStopIndex];
 
-						newChartSetpointPoint.EmptyFlag = (byte)0;
-						newChartValuePoint.EmptyFlag = (byte)0;
+						newChartSetpointPoint.EmptyFlag = 0;
+						newChartValuePoint.EmptyFlag = 0;
 
 						newChartValuePoint.Value = ((archiveStruct.ChannelStructs[channelIndex].Value[pointStopIndex] - archiveStruct.ChannelStructs[channelIndex].Min) / (archiveStruct.ChannelStructs[channelIndex].Max - archiveStruct.ChannelStructs[channelIndex].Min));
 						newChartSetpointPoint.Setpoint = archiveStruct.ChannelStructs[channelIndex].SetpointValue[pointStopIndex];
@@ -658,7 +658,8 @@ namespace ArchiveViewer
 			lock (Graph.lockChart)
 			{
 				Graph.chartRectangle = new System.Drawing.Rectangle(0, 0, Form1.SelfRef.pictureBox1.Width, Form1.SelfRef.pictureBox1.Height);
-				Graph.chartAreaRectangle = new System.Drawing.Rectangle(100, 15, Graph.chartRectangle.Width - 125, Graph.chartRectangle.Height - 80);
+				Graph.chartAreaRectangle = new System.Drawing.Rectangle(Graph.CHARTAREA_LEFT_PADDING, Graph.CHARTAREA_TOP_PADDING,
+					Graph.chartRectangle.Width - Graph.CHARTAREA_LEFT_PADDING - Graph.CHARTAREA_RIGHT_PADDING, Graph.chartRectangle.Height - Graph.CHARTAREA_TOP_PADDING - Graph.CHARTAREA_BOTTOM_PADDING);
 			}
 
 			double currentXSeconds;
@@ -743,7 +744,7 @@ namespace ArchiveViewer
 			drawArchiveStruct.cursorDateTimePosition[0] = cursorDateTimePosition[0] = currentXMin.AddSeconds(currentXSeconds / 10.0);
 			drawArchiveStruct.cursorDateTimePosition[1] = cursorDateTimePosition[1] = currentXMax.Subtract(TimeSpan.FromSeconds(currentXSeconds / 10.0));
 
-			archiveSecondsInInterval = (int)(Math.Ceiling(currentXSeconds / (890.0)));
+			archiveSecondsInInterval = (int)(Math.Ceiling(currentXSeconds / Graph.CHARTAREA_MIN_WIDTH));
 			if (archiveSecondsInInterval > archiveStruct.Interval)
 			{
 				compressFlag = 1;
@@ -856,20 +857,20 @@ namespace ArchiveViewer
 
 					#region Кэширование новых входных параметров
 
-					DateTime newXMin1, newXMax1;
-					float newYMin1, newYMax1;
+					DateTime localXMin, localXMax;
+					float localYMin, localYMax;
 					lock (lockChartArchiveParametrs)
 					{
-						currentXMin = newXMin1 = newXMin;
-						currentXMax = newXMax1 = newXMax;
-						currentYMin = newYMin1 = newYMin;
-						currentYMax = newYMax1 = newYMax;
-						TimeSpan span = newXMax1 - newXMin1;
+						currentXMin = localXMin = newXMin;
+						currentXMax = localXMax = newXMax;
+						currentYMin = localYMin = newYMin;
+						currentYMax = localYMax = newYMax;
+						TimeSpan span = localXMax - localXMin;
 						currentXSeconds = span.TotalSeconds;
 						scrollStepSeconds = (int)(Math.Ceiling(currentXSeconds / 10d));
-						scrollStepValue = (float)(newYMax1 - newYMin1) / 10f;
+						scrollStepValue = (localYMax - localYMin) / 10f;
 
-						archiveSecondsInInterval = (int)(Math.Ceiling(currentXSeconds / (890.0)));
+						archiveSecondsInInterval = (int)(Math.Ceiling(currentXSeconds / Graph.CHARTAREA_MIN_WIDTH));
 						if (archiveSecondsInInterval > archiveStruct.Interval)
 						{
 							compressFlag = 1;
@@ -881,14 +882,14 @@ namespace ArchiveViewer
 					}
 					#endregion
 
-					Proccessing(newXMin1, newXMax1, compressFlag, archiveSecondsInInterval, out offsetStart, out offsetStop, out valuePointSeries, out setpointPointSeries, out flagSeries);
+					Proccessing(localXMin, localXMax, compressFlag, archiveSecondsInInterval, out offsetStart, out offsetStop, out valuePointSeries, out setpointPointSeries, out flagSeries);
 
 					#region Подготовка параметров анализа и отрисовки к рисованию
 
-					drawArchiveStruct.viewYMin = newYMin1;
-					drawArchiveStruct.viewYMax = newYMax1;
-					drawArchiveStruct.viewXMin = newXMin1;
-					drawArchiveStruct.viewXMax = newXMax1;
+					drawArchiveStruct.viewYMin = localYMin;
+					drawArchiveStruct.viewYMax = localYMax;
+					drawArchiveStruct.viewXMin = localXMin;
+					drawArchiveStruct.viewXMax = localXMax;
 
 					lock (lockArchiveMode)
 					{
@@ -952,34 +953,34 @@ namespace ArchiveViewer
 
 					#region Кэширование новых входных параметров
 
-					DateTime currentXMin2, currentXMax2;
+					DateTime localXMin, localXMax;
 					lock (lockChartArchiveParametrs)
 					{
 						DateTime oldXMin = currentXMin;
 						DateTime oldXMax = currentXMax;
-						currentXMin2 = currentXMin = newXMin;
-						currentXMax2 = currentXMax = newXMax;
+						localXMin = currentXMin = newXMin;
+						localXMax = currentXMax = newXMax;
 						TimeSpan span = oldXMax - oldXMin;
 						currentXSeconds = span.TotalSeconds;
 					}
 					#endregion
 
 					// если x-min выходит за рамки
-					if (currentXMin2 < archiveStruct.DateTime[0])
+					if (localXMin < archiveStruct.DateTime[0])
 					{
 						lock (lockChartArchiveParametrs)
 						{
-							currentXMin2 = currentXMin = newXMin = archiveStruct.DateTime[0];
-							currentXMax2 = currentXMax = newXMax = currentXMin2.AddSeconds(currentXSeconds);
+							localXMin = currentXMin = newXMin = archiveStruct.DateTime[0];
+							localXMax = currentXMax = newXMax = localXMin.AddSeconds(currentXSeconds);
 						}
 					}
 					// если x-max выходит за рамки
-					else if (currentXMax2 > archiveStruct.DateTime[archiveStruct.DateTime.Length - 1])
+					else if (localXMax > archiveStruct.DateTime[archiveStruct.DateTime.Length - 1])
 					{
 						lock (lockChartArchiveParametrs)
 						{
-							currentXMax2 = currentXMax = newXMax = archiveStruct.DateTime[archiveStruct.DateTime.Length - 1];
-							currentXMin2 = currentXMin = newXMin = currentXMax2.Subtract(TimeSpan.FromSeconds(currentXSeconds));
+							localXMax = currentXMax = newXMax = archiveStruct.DateTime[archiveStruct.DateTime.Length - 1];
+							localXMin = currentXMin = newXMin = localXMax.Subtract(TimeSpan.FromSeconds(currentXSeconds));
 						}
 					}
 
@@ -993,7 +994,7 @@ namespace ArchiveViewer
 								ZoomHistoryStruct zoomHistory = zoomHistoryList[c];
 								TimeSpan span = zoomHistory.xMax - zoomHistory.xMin;
 								double localCurrentXSeconds = span.TotalSeconds;
-								DateTime localNewXMax = currentXMin2.AddSeconds(localCurrentXSeconds);
+								DateTime localNewXMax = localXMin.AddSeconds(localCurrentXSeconds);
 								if (localNewXMax > archiveStruct.DateTime[archiveStruct.DateTime.Length - 1])
 								{
 									zoomHistory.xMax = archiveStruct.DateTime[archiveStruct.DateTime.Length - 1];
@@ -1001,7 +1002,7 @@ namespace ArchiveViewer
 								}
 								else
 								{
-									zoomHistory.xMin = currentXMin2;
+									zoomHistory.xMin = localXMin;
 									zoomHistory.xMax = localNewXMax;
 								}
 								zoomHistoryList[c] = zoomHistory;
@@ -1010,13 +1011,13 @@ namespace ArchiveViewer
 					}
 					#endregion
 
-					Proccessing(currentXMin2, currentXMax2, compressFlag, archiveSecondsInInterval, out offsetStart, out offsetStop, out valuePointSeries, out setpointPointSeries,
+					Proccessing(localXMin, localXMax, compressFlag, archiveSecondsInInterval, out offsetStart, out offsetStop, out valuePointSeries, out setpointPointSeries,
 					    out flagSeries);
 
 					#region Подготовка параметров анализа и отрисовки к рисованию
 
-					drawArchiveStruct.viewXMin = currentXMin2;
-					drawArchiveStruct.viewXMax = currentXMax2;
+					drawArchiveStruct.viewXMin = localXMin;
+					drawArchiveStruct.viewXMax = localXMax;
 
 					lock (lockArchiveMode)
 					{
@@ -1050,31 +1051,31 @@ namespace ArchiveViewer
 
 					#region Кэширование новых входных параметров
 
-					float newSeconds;
-					float currentYMax2, currentYMin2;
+					float yRange;
+					float localYMax, localYMin;
 					lock (lockChartArchiveParametrs)
 					{
-						currentYMin2 = currentYMin = newYMin;
-						currentYMax2 = currentYMax = newYMax;
-						newSeconds = currentYMax2 - currentYMin2;
+						localYMin = currentYMin = newYMin;
+						localYMax = currentYMax = newYMax;
+						yRange = localYMax - localYMin;
 					}
 
-					if (currentYMax2 > currentYMin2)
+					if (localYMax > localYMin)
 					{
-						if (currentYMin2 < 0f)
+						if (localYMin < 0f)
 						{
 							lock (lockChartArchiveParametrs)
 							{
-								currentYMin2 = 0f;
-								currentYMax2 = newSeconds;
+								localYMin = 0f;
+								localYMax = yRange;
 							}
 						}
-						else if (currentYMax2 > 1f)
+						else if (localYMax > 1f)
 						{
 							lock (lockChartArchiveParametrs)
 							{
-								currentYMax2 = 1f;
-								currentYMin2 = 1f - newSeconds;
+								localYMax = 1f;
+								localYMin = 1f - yRange;
 							}
 						}
 					}
@@ -1085,8 +1086,8 @@ namespace ArchiveViewer
 					#endregion
 
 					#region Подготовка параметров анализа и отрисовки к рисованию
-					drawArchiveStruct.viewYMax = currentYMax2;
-					drawArchiveStruct.viewYMin = currentYMin2;
+					drawArchiveStruct.viewYMax = localYMax;
+					drawArchiveStruct.viewYMin = localYMin;
 
 					lock (lockArchiveMode)
 					{
@@ -1110,8 +1111,8 @@ namespace ArchiveViewer
 
 					lock (lockChartArchiveParametrs)
 					{
-						currentYMin = currentYMin2;
-						currentYMax = currentYMax2;
+						currentYMin = localYMin;
+						currentYMax = localYMax;
 					}
 				}
 
@@ -2540,41 +2541,41 @@ namespace ArchiveViewer
 
 		public static void CheckChannelParametrs(byte[] channelEnabled, out byte normalizationFlag, out string yTitle, out float maxValue, out float minValue)
 		{
-			int typePDForAdd = int.MaxValue;
-			int typePDForSubstract = int.MinValue;
-			float maxForAdd = float.MinValue;
-			float maxForSubstract = float.MaxValue;
-			float minForAdd = float.MinValue;
-			float minForSubstract = float.MaxValue;
+			int minTypePD = int.MaxValue;
+			int maxTypePD = int.MinValue;
+			float largestMax = float.MinValue;
+			float smallestMax = float.MaxValue;
+			float largestMin = float.MinValue;
+			float smallestMin = float.MaxValue;
 			System.Collections.Generic.List<string> valueNameList = new System.Collections.Generic.List<string>();
 
 			for (byte i = 0; i < archiveStruct.ChannelCount; i++)
 			{
 				if (channelEnabled[archiveStruct.ChannelStructs[i].ChannelNumber] == 1)
 				{
-					if (archiveStruct.ChannelStructs[i].TypePD < typePDForAdd)
+					if (archiveStruct.ChannelStructs[i].TypePD < minTypePD)
 					{
-						typePDForAdd = archiveStruct.ChannelStructs[i].TypePD;
+						minTypePD = archiveStruct.ChannelStructs[i].TypePD;
 					}
-					if (archiveStruct.ChannelStructs[i].TypePD > typePDForSubstract)
+					if (archiveStruct.ChannelStructs[i].TypePD > maxTypePD)
 					{
-						typePDForSubstract = archiveStruct.ChannelStructs[i].TypePD;
+						maxTypePD = archiveStruct.ChannelStructs[i].TypePD;
 					}
-					if (archiveStruct.ChannelStructs[i].Max > maxForAdd)
+					if (archiveStruct.ChannelStructs[i].Max > largestMax)
 					{
-						maxForAdd = archiveStruct.ChannelStructs[i].Max;
+						largestMax = archiveStruct.ChannelStructs[i].Max;
 					}
-					if (archiveStruct.ChannelStructs[i].Max < maxForSubstract)
+					if (archiveStruct.ChannelStructs[i].Max < smallestMax)
 					{
-						maxForSubstract = archiveStruct.ChannelStructs[i].Max;
+						smallestMax = archiveStruct.ChannelStructs[i].Max;
 					}
-					if (archiveStruct.ChannelStructs[i].Min > minForAdd)
+					if (archiveStruct.ChannelStructs[i].Min > largestMin)
 					{
-						minForAdd = archiveStruct.ChannelStructs[i].Min;
+						largestMin = archiveStruct.ChannelStructs[i].Min;
 					}
-					if (archiveStruct.ChannelStructs[i].Min < minForSubstract)
+					if (archiveStruct.ChannelStructs[i].Min < smallestMin)
 					{
-						minForSubstract = archiveStruct.ChannelStructs[i].Min;
+						smallestMin = archiveStruct.ChannelStructs[i].Min;
 					}
 
 					byte foundFlag = 0;
@@ -2601,7 +2602,7 @@ namespace ArchiveViewer
 				maxValue = 1f;
 				yTitle = "Нормализованные значения каналов, у.е.";
 			}
-			else if (typePDForAdd != typePDForSubstract)
+			else if (minTypePD != maxTypePD)
 			{
 				//	если типы ПД не одинаковы
 				normalizationFlag = 1;
@@ -2609,7 +2610,7 @@ namespace ArchiveViewer
 				maxValue = 1f;
 				yTitle = "Нормализованные значения каналов, у.е.";
 			}
-			else if (valueNameList.Count > 1 || maxForAdd != maxForSubstract || minForAdd != minForSubstract)
+			else if (valueNameList.Count > 1 || largestMax != smallestMax || largestMin != smallestMin)
 			{
 				// если хотя бы один из каналов имеет разное значение в названиях физических величин и/или Min/Max пределах
 				normalizationFlag = 1;
@@ -2621,8 +2622,8 @@ namespace ArchiveViewer
 			{
 				// если все каналы одинаковы
 				normalizationFlag = 0;
-				minValue = minForAdd;
-				maxValue = maxForAdd;
+				minValue = largestMin;
+				maxValue = largestMax;
 
 				if (valueNameList[0] == "°C")
 				{
