@@ -52,7 +52,7 @@ namespace ArchiveViewer
             {
                 for (int j = 0; j < data[i].Length; j++)
                 {
-                    crc ^= (int)data[i][j];
+                    crc ^= data[i][j];
                 }
             }
             crc = crc >> 2;
@@ -206,7 +206,7 @@ namespace ArchiveViewer
             pList[1] = applicationSettingStruct.CurrentPrinter;
             pList[2] = applicationSettingStruct.OrientationMode.ToString(CultureInfo.InvariantCulture);
             pList[3] = applicationSettingStruct.ScaleMode.ToString(CultureInfo.InvariantCulture);
-            pList[4] = applicationSettingStruct.FlagPringEnabled.ToString(CultureInfo.InvariantCulture);
+            pList[4] = applicationSettingStruct.FlagPrintEnabled.ToString(CultureInfo.InvariantCulture);
             pList[5] = applicationSettingStruct.MonochromeModeEnabled.ToString(CultureInfo.InvariantCulture);
             pList[6] = pktElemCount.ToString(CultureInfo.InvariantCulture);
             for (int i = 0; i < pktElemCount; i++)
@@ -356,9 +356,9 @@ namespace ArchiveViewer
                 {
                     throw new Exception();
                 }
-                applicationSettingStruct.FlagPringEnabled = Byte.Parse(pList[4], CultureInfo.InvariantCulture);
-                if ((applicationSettingStruct.FlagPringEnabled != 0) &&
-                    (applicationSettingStruct.FlagPringEnabled != 1))
+                applicationSettingStruct.FlagPrintEnabled = Byte.Parse(pList[4], CultureInfo.InvariantCulture);
+                if ((applicationSettingStruct.FlagPrintEnabled != 0) &&
+                    (applicationSettingStruct.FlagPrintEnabled != 1))
                 {
                     throw new Exception();
                 }
@@ -836,7 +836,7 @@ namespace ArchiveViewer
                             // Конец блока разбора
                             lock (Interface.lockProgressBarValue)
                             {
-                                Interface.progressBarValue = (float)i / (float)dLength * 50f; // * 50 для дальнейших расчетов
+                                Interface.progressBarValue = (float)i / dLength * 50f; // * 50 для дальнейших расчетов
                             }
                         }
                         if (errListStart != -1)
@@ -1128,7 +1128,7 @@ namespace ArchiveViewer
                             // Конец блока разбора
                             lock (Interface.lockProgressBarValue)
                             {
-                                Interface.progressBarValue = (float)stepCount / (float)allPacket * 50f + 50f; // * 50 для дальнейших расчетов
+                                Interface.progressBarValue = (float)stepCount / allPacket * 50f + 50f; // * 50 для дальнейших расчетов
                             }
                         }
                     }
@@ -1218,7 +1218,7 @@ namespace ArchiveViewer
                 applicationSetting.CurrentPrinter = string.Empty;
                 applicationSetting.OrientationMode = (byte)Print.PageOrientationPrint.Portrait;
                 applicationSetting.ScaleMode = (byte)Print.ScalePrint.Single;
-                applicationSetting.FlagPringEnabled = 1;
+                applicationSetting.FlagPrintEnabled = 1;
                 applicationSetting.MonochromeModeEnabled = 0;
                 applicationSetting.UserProtocolElementList = new List<Print.UserProtocolElementStruct>();
                 applicationSetting.PositionHelpEnabled = 0;
@@ -1303,7 +1303,7 @@ namespace ArchiveViewer
         {
             exportArchiveCSVThreadClose.Reset();
             string fName = (string)obj;
-            float allStep = (float)Main.archiveStruct.DateTime.Length;
+            float allStep = Main.archiveStruct.DateTime.Length;
             ManualResetEvent[] mrEvent = new ManualResetEvent[] { Main.allThreadExit, exportArchiveCSVThreadExit };
             Interface.WaitScreenStruct waitScreenParametrs = new Interface.WaitScreenStruct();
             waitScreenParametrs.DescriptionText = "Ожидайте";
@@ -1395,7 +1395,7 @@ namespace ArchiveViewer
                             sWriter.WriteLine(valueString);
                             lock (Interface.lockProgressBarValue)
                             {
-                                Interface.progressBarValue = (float)(i / allStep) * (100f);
+                                Interface.progressBarValue = i / allStep * 100f;
                             }
                         }
                     }

@@ -353,7 +353,7 @@ namespace ArchiveViewer
                 posY += 59;
             }
 
-            if (applicationSettingStruct.FlagPringEnabled == 0)
+            if (applicationSettingStruct.FlagPrintEnabled == 0)
             {
                 checkBox1.Checked = false;
             }
@@ -884,11 +884,11 @@ namespace ArchiveViewer
 
                 if (this.checkBox1.Checked)
                 {
-                    printSettingStruct.FlagPringEnabled = 1;
+                    printSettingStruct.FlagPrintEnabled = 1;
                 }
                 else
                 {
-                    printSettingStruct.FlagPringEnabled = 0;
+                    printSettingStruct.FlagPrintEnabled = 0;
                 }
 
                 lock (Main.lockApplicationSetting)

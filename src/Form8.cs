@@ -297,8 +297,8 @@ namespace ArchiveViewer
             SelfRef = this;
 
             pictureBox1.Left = 0;
-            pictureBox1.Height = 61;
-            pictureBox1.Width = 951;
+            pictureBox1.Height = Print.TEMPLATE_HEIGHT;
+            pictureBox1.Width = Print.TEMPLATE_WIDTH;
             panel2.Height = pictureBox1.Top + pictureBox1.Height + 3;
             panel2.Width = 950;
             Height = panel2.Top + panel2.Height + 3 + (Height - ClientSize.Height);
@@ -327,7 +327,7 @@ namespace ArchiveViewer
                 }
             listBox1.TopIndex = listBox1.Items.Count - 1;
 
-            Print.UserProtocolElementSetting(uList, -1, 0, out var b);
+            Print.UserProtocolElementSetting(uList, -1, (byte)Print.ProtocolTemplate.Invisible, out var b);
             pictureBox1.Image = (Image)b.Clone();
         }
 
@@ -356,10 +356,6 @@ namespace ArchiveViewer
                         MessageBox.Show("Выберите элемент из списка", "Внимание", MessageBoxButtons.OK);
                         return;
                     }
-                    else
-                    {
-                        Print.UserProtocolElementStruct uElement = Main.applicationSettingStruct.UserProtocolElementList[listBox1.SelectedIndex];
-                    }
 
                 lock (Main.lockApplicationSetting)
                     applicationSetting = Main.applicationSettingStruct;
@@ -385,7 +381,7 @@ namespace ArchiveViewer
 
                 listBox1.Items.RemoveAt(listBox1.SelectedIndex);
 
-                Print.UserProtocolElementSetting(applicationSetting.UserProtocolElementList, -1, 0, out var b);
+                Print.UserProtocolElementSetting(applicationSetting.UserProtocolElementList, -1, (byte)Print.ProtocolTemplate.Invisible, out var b);
                 pictureBox1.Image = (Image)b.Clone();
             }
             else
@@ -407,7 +403,7 @@ namespace ArchiveViewer
 
             FileIO.WriteApplicationSettingFunc(applicationSetting);
 
-            Print.UserProtocolElementSetting(applicationSetting.UserProtocolElementList, -1, 0, out var b);
+            Print.UserProtocolElementSetting(applicationSetting.UserProtocolElementList, -1, (byte)Print.ProtocolTemplate.Invisible, out var b);
             pictureBox1.Image = (Image)b.Clone();
         }
 
@@ -426,7 +422,7 @@ namespace ArchiveViewer
             lock (Main.lockApplicationSetting)
                 applicationSetting = Main.applicationSettingStruct;
 
-            Print.UserProtocolElementSetting(applicationSetting.UserProtocolElementList, -1, 0, out var b);
+            Print.UserProtocolElementSetting(applicationSetting.UserProtocolElementList, -1, (byte)Print.ProtocolTemplate.Invisible, out var b);
             SelfRef.pictureBox1.Image = (Image)b.Clone();
         }
 
@@ -447,7 +443,7 @@ namespace ArchiveViewer
                 lock (Main.lockApplicationSetting)
                     applicationSetting = Main.applicationSettingStruct;
 
-                Print.UserProtocolElementSetting(applicationSetting.UserProtocolElementList, -1, 0, out var b);
+                Print.UserProtocolElementSetting(applicationSetting.UserProtocolElementList, -1, (byte)Print.ProtocolTemplate.Invisible, out var b);
                 SelfRef.pictureBox1.Image = (Image)b.Clone();
             }
             else

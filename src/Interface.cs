@@ -287,7 +287,6 @@ namespace ArchiveViewer
 
             //допустим, что главное окно располагается на одном экране и не выходит за его границы
             //фигуру другого окна(форма), которое открывается как модальное, потребуется расположить относительно фигуры главного окна
-            System.Drawing.Rectangle workingRectangle = Screen.PrimaryScreen.WorkingArea;
             formShow.StartPosition = FormStartPosition.Manual;
             formShow.Location = new System.Drawing.Point(Form1.SelfRef.Location.X + form.Width / 2 - formShow.Width / 2,
                 Form1.SelfRef.Location.Y + form.Height / 2 - formShow.Height / 2);
@@ -963,17 +962,17 @@ namespace ArchiveViewer
                 return;
             }
 
-            int locationX, locationY, prevFormWidth, prevFormHeiht;
+            int locationX, locationY, prevFormWidth, prevFormHeight;
             lock (Main.lockApplicationSetting)
             {
                 locationX = Main.applicationSettingStruct.PreviewPrintFormLocationX;
                 locationY = Main.applicationSettingStruct.PreviewPrintFormLocationY;
                 prevFormWidth = Main.applicationSettingStruct.PreviewPrintFormWidth;
-                prevFormHeiht = Main.applicationSettingStruct.PreviewPrintFormHeight;
+                prevFormHeight = Main.applicationSettingStruct.PreviewPrintFormHeight;
             }
 
             previewPrintFormInitialization.Set();
-            Form10 f = new Form10(previewPrintBitmap, prevFormWidth, prevFormHeiht);
+            Form10 f = new Form10(previewPrintBitmap, prevFormWidth, prevFormHeight);
             f.StartPosition = FormStartPosition.Manual;
             f.Location = new System.Drawing.Point(locationX, locationY);
             previewPrintFormInitialization.Reset();
@@ -1155,7 +1154,7 @@ namespace ArchiveViewer
                     float progressBarValueTemp;
                     lock (lockProgressBarValue)
                     {
-                        progressBarValueTemp = (float)progressBarValue;
+                        progressBarValueTemp = progressBarValue;
                     }
                     Form3.SelfRef.BeginInvoke(new LabelTextDelegate(LabelTextInterface), Form3.SelfRef, Form3.SelfRef.label2,
                         progressBarValueTemp.ToString("F1", CultureInfo.InvariantCulture) + "%").AsyncWaitHandle.WaitOne(asyncTimeWait);

@@ -237,7 +237,7 @@ namespace ArchiveViewer
 			public string CurrentPrinter;
 			public byte OrientationMode;
 			public byte ScaleMode;
-			public byte FlagPringEnabled;
+			public byte FlagPrintEnabled;
 			public byte MonochromeModeEnabled;
 			public byte UserProtocolElementEnabled;
 			public System.Collections.Generic.List<Print.UserProtocolElementStruct> UserProtocolElementList;

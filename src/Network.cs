@@ -155,7 +155,6 @@ namespace ArchiveViewer
                 FormHeight = 64
             });
 
-            byte state;
             string serverFileLink;
 
             string currentVersion;

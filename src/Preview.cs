@@ -135,8 +135,8 @@ namespace ArchiveViewer
 			float verticalIntervalFloat, horizontalIntervalFloat;
 			verticalIntervalFloat = (float)previewAreaRectangle.Width / 15;
 			horizontalIntervalFloat = (float)previewAreaRectangle.Height / 25;
-			a.Y = (int)(previewAreaRectangle.Y);
-			b.Y = (int)(previewAreaRectangle.Y + previewAreaRectangle.Height + 3);
+			a.Y = previewAreaRectangle.Y;
+			b.Y = previewAreaRectangle.Y + previewAreaRectangle.Height + 3;
 			for(byte i = 1; i <= 15; ++i)
 			{
 				a.X = b.X = (int)(previewAreaRectangle.X + verticalIntervalFloat * i);
@@ -144,8 +144,8 @@ namespace ArchiveViewer
 			}
 			
 			// Горизонтальные линии
-			a.X = (int)(previewAreaRectangle.X - 3);
-			b.X = (int)(previewAreaRectangle.X + previewAreaRectangle.Width);
+			a.X = previewAreaRectangle.X - 3;
+			b.X = previewAreaRectangle.X + previewAreaRectangle.Width;
 			for(byte i = 1; i <= 24; ++i)
 			{
 				a.Y = b.Y = (int)(previewAreaRectangle.Y + previewAreaRectangle.Height - horizontalIntervalFloat * i);
@@ -153,8 +153,8 @@ namespace ArchiveViewer
 			}
 			
 			// Вертикальные вспомогательные линии
-			a.Y = (int)(previewAreaRectangle.Y);
-			b.Y = (int)(previewAreaRectangle.Y + previewAreaRectangle.Height);
+			a.Y = previewAreaRectangle.Y;
+			b.Y = previewAreaRectangle.Y + previewAreaRectangle.Height;
 			for(byte i = 0; i < 15; ++i)
 			{
 				for(byte j = 1; j < 10; ++j)
@@ -165,8 +165,8 @@ namespace ArchiveViewer
 			}
 			
 			//Горизонтальные вспомогательные линии
-			a.X = (int)(previewAreaRectangle.X);
-			b.X = (int)(previewAreaRectangle.X + previewAreaRectangle.Width);
+			a.X = previewAreaRectangle.X;
+			b.X = previewAreaRectangle.X + previewAreaRectangle.Width;
 			for(byte i = 0; i <= 24; ++i)
 			{
 				for(byte j = 1; j < 5; ++j)
@@ -310,8 +310,8 @@ namespace ArchiveViewer
 			{
 				if(Main.archiveStruct.StartStopFlagStructs[i].Code >= 1 && Main.archiveStruct.StartStopFlagStructs[i].Code <= 4)
 				{
-					double realX = (double)(previewAreaRectangle.X + previewAreaRectangle.Width * (Main.archiveStruct.StartStopFlagStructs[i].DateTime.ToOADate() - oTimeMin) / (oTimeMax - oTimeMin));
-					g.DrawLine(flagColorPen[Main.archiveStruct.StartStopFlagStructs[i].Code - 1], (int)realX, (int)previewAreaRectangle.Y, (int)realX, (int)(previewAreaRectangle.Y + previewAreaRectangle.Height));
+					double realX = previewAreaRectangle.X + previewAreaRectangle.Width * (Main.archiveStruct.StartStopFlagStructs[i].DateTime.ToOADate() - oTimeMin) / (oTimeMax - oTimeMin);
+					g.DrawLine(flagColorPen[Main.archiveStruct.StartStopFlagStructs[i].Code - 1], (int)realX, previewAreaRectangle.Y, (int)realX, previewAreaRectangle.Y + previewAreaRectangle.Height);
 				}
 			}
 			

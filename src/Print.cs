@@ -250,7 +250,7 @@ namespace ArchiveViewer
 
             g.SetClip(chart);
             // Флаги СТАРТ/ОСТАНОВ
-            if (appSetting.FlagPringEnabled == 1 && flagSeries != null)
+            if (appSetting.FlagPrintEnabled == 1 && flagSeries != null)
             {
                 for (int i = 0; i < flagSeries.Count; i++)
                 {
