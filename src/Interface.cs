@@ -46,7 +46,7 @@ namespace ArchiveViewer
         public static ManualResetEvent cursorWaitScreenThreadClose = new ManualResetEvent(true);
         public static ManualResetEvent cursorWaitScreenThreadExit = new ManualResetEvent(false);
 
-        //initialization событий для корректной инициализации форм с параметрами Location
+        //события для корректной инициализации форм с параметрами Location
 
         //событие инициализации Form2 (предпросмотр, поиск строки в файле, проверка формата файла)
         public static ManualResetEvent previewFormInitialization = new ManualResetEvent(false);
@@ -460,17 +460,17 @@ namespace ArchiveViewer
                 return;
             }
 
-            int presLocationX, presLocationY;
+            int previewLocationX, previewLocationY;
             lock (Main.lockApplicationSetting)
             {
-                presLocationX = Main.applicationSettingStruct.PreviewFormLocationX;
-                presLocationY = Main.applicationSettingStruct.PreviewFormLocationY;
+                previewLocationX = Main.applicationSettingStruct.PreviewFormLocationX;
+                previewLocationY = Main.applicationSettingStruct.PreviewFormLocationY;
             }
             previewFormInitialization.Reset();
             Form2 f = new Form2(status, filePath, fileLength, errorList);
             f.Owner = Form1.SelfRef;
             f.StartPosition = FormStartPosition.Manual;
-            f.Location = new Point(presLocationX, presLocationY);
+            f.Location = new Point(previewLocationX, previewLocationY);
             previewFormInitialization.Set();
             f.ShowDialog();
         }
@@ -757,19 +757,19 @@ namespace ArchiveViewer
                 {
                     for (byte j = 0; j < cursorData[i].ChannelNumber.Length; j++)
                     {
-                        byte ChannelNumber = cursorData[i].ChannelNumber[j];
+                        byte channelNumber = cursorData[i].ChannelNumber[j];
                         if (cursorData[i].EmptyFlag[j] == 0 && cursorData[i].Description[j] == string.Empty)
                         {
-                            Form4.SelfRef.cursorValueTextBox[i][ChannelNumber].Text = cursorData[i].Value[j].ToString("F3", CultureInfo.InvariantCulture)
+                            Form4.SelfRef.cursorValueTextBox[i][channelNumber].Text = cursorData[i].Value[j].ToString("F3", CultureInfo.InvariantCulture)
                                 + " " + cursorData[i].ValueName[j];
                         }
                         else if (cursorData[i].Description[j] == "пустота")
                         {
-                            Form4.SelfRef.cursorValueTextBox[i][ChannelNumber].Text = string.Empty;
+                            Form4.SelfRef.cursorValueTextBox[i][channelNumber].Text = string.Empty;
                         }
                         else
                         {
-                            Form4.SelfRef.cursorValueTextBox[i][ChannelNumber].Text = cursorData[i].Description[j];
+                            Form4.SelfRef.cursorValueTextBox[i][channelNumber].Text = cursorData[i].Description[j];
                         }
                     }
                 }
@@ -799,12 +799,12 @@ namespace ArchiveViewer
                         {
                             if (cursorData[1].ChannelNumber[i] == cursorData[0].ChannelNumber[j] && cursorData[0].EmptyFlag[j] == 0)
                             {
-                                byte ChannelNumber = cursorData[1].ChannelNumber[i];
+                                byte channelNumber = cursorData[1].ChannelNumber[i];
                                 float value = cursorData[1].Value[i] - cursorData[0].Value[j];
                                 double derivative = value / (cursorDateTimeValue[1] - cursorDateTimeValue[0]).TotalSeconds;
-                                Form4.SelfRef.substractTextBox[ChannelNumber].Text = value.ToString("F3", CultureInfo.InvariantCulture);
+                                Form4.SelfRef.substractTextBox[channelNumber].Text = value.ToString("F3", CultureInfo.InvariantCulture);
                                 if (timeSpan.Ticks != 0)
-                                    Form4.SelfRef.derivativeTextBox[ChannelNumber].Text = derivative.ToString("F3", CultureInfo.InvariantCulture);
+                                    Form4.SelfRef.derivativeTextBox[channelNumber].Text = derivative.ToString("F3", CultureInfo.InvariantCulture);
                                 break;
                             }
                         }
