@@ -173,11 +173,11 @@ namespace ArchiveViewer
         /// <param name="fileSize">Размер файла</param>
         public static string FileSizeToString(long fileSize)
         {
-            if ((fileSize / 1024) > 1)
+            if ((fileSize / 1024) >= 1)
             {
-                if ((fileSize / 1048576) > 1)
+                if ((fileSize / 1048576) >= 1)
                 {
-                    if ((fileSize / 1073741824) > 1)
+                    if ((fileSize / 1073741824) >= 1)
                     {
                         return (((double)fileSize / 1073741824)).ToString("F2", CultureInfo.InvariantCulture) + " Гб";
                     }
@@ -1264,8 +1264,8 @@ namespace ArchiveViewer
                 applicationSetting.PreviewFormLocationY = 0;
                 applicationSetting.PrintFormLocationX = 0;
                 applicationSetting.PrintFormLocationY = 0;
-                applicationSetting.PreviewFormLocationX = 0;
-                applicationSetting.PreviewFormLocationY = 0;
+                applicationSetting.PreviewPrintFormLocationX = 0;
+                applicationSetting.PreviewPrintFormLocationY = 0;
                 applicationSetting.UserElementsFormLocationX = 0;
                 applicationSetting.UserElementsFormLocationY = 0;
                 applicationSetting.FindFormLocationX = 0;

@@ -129,6 +129,7 @@ namespace ArchiveViewer
                         if (comboBox1.Items[index].ToString() == applicationSettingStruct.CurrentPrinter)
                         {
                             comboBox1.SelectedIndex = index;
+                            this.interfaceStruct.ComboBox1SelectedIndex = index;
                             Print.printerSettings.PrinterName = comboBox1.Items[index].ToString();
                             break;
                         }
@@ -949,6 +950,7 @@ namespace ArchiveViewer
             Interface.userElementsFormInitialization.Reset();
 
             form8.ShowDialog();
+            form8.Dispose();
         }
 
         void checkBox3_CheckedChanged(object sender, EventArgs e)
@@ -1009,6 +1011,7 @@ namespace ArchiveViewer
                 Interface.userElementsFormInitialization.Reset();
 
                 form9.ShowDialog();
+                form9.Dispose();
             }
             else
             {

@@ -128,7 +128,7 @@ namespace ArchiveViewer
                 MessageBox.Show("Введите целые неотрицательные значения X, Y, ширины и высоты", "Внимание", MessageBoxButtons.OK);
                 return;
             }
-            if (element.X + element.Width > Print.TEMPLATE_WIDTH || element.Y + element.Height > Print.TEMPLATE_HEIGHT)
+            if ((ulong)element.X + element.Width > Print.TEMPLATE_WIDTH || (ulong)element.Y + element.Height > Print.TEMPLATE_HEIGHT)
             {
                 MessageBox.Show("Элемент выходит за границы шаблона (" + Print.TEMPLATE_WIDTH.ToString(CultureInfo.InvariantCulture) + " x " +
                     Print.TEMPLATE_HEIGHT.ToString(CultureInfo.InvariantCulture) + ")", "Внимание", MessageBoxButtons.OK);

@@ -418,6 +418,7 @@ namespace ArchiveViewer
             f7.StartPosition = FormStartPosition.Manual;
             f7.Location = new Point(SelfRef.Location.X + SelfRef.panel1.Left + SelfRef.panel1.Width + (SelfRef.Width - SelfRef.panel1.Width) / 2 - f7.Width / 2, SelfRef.Location.Y + SelfRef.panel1.Top + SelfRef.panel1.Height / 2 - f7.Height / 2);
             f7.ShowDialog();
+            f7.Dispose();
 
             lock (Main.lockApplicationSetting)
                 applicationSetting = Main.applicationSettingStruct;
@@ -439,6 +440,7 @@ namespace ArchiveViewer
                 f7.StartPosition = FormStartPosition.Manual;
                 f7.Location = new Point(SelfRef.Location.X + SelfRef.panel1.Left + SelfRef.panel1.Width + (SelfRef.Width - SelfRef.panel1.Width) / 2 - f7.Width / 2, SelfRef.Location.Y + SelfRef.panel1.Top + SelfRef.panel1.Height / 2 - f7.Height / 2);
                 f7.ShowDialog();
+                f7.Dispose();
 
                 lock (Main.lockApplicationSetting)
                     applicationSetting = Main.applicationSettingStruct;

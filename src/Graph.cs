@@ -146,7 +146,6 @@ namespace ArchiveViewer {
 				SolidBrush[] flagBrush;
 				SolidBrush[] setpointBrush;
 				SolidBrush[] channelBrush;
-				SolidBrush whiteBrush = new SolidBrush(Color.White);
 				Pen[] flagPen;
 				Pen[] setpointPen;
 				Pen[] channelPen;
@@ -156,36 +155,6 @@ namespace ArchiveViewer {
 				Main.ApplicationSettingStruct applicationSettingStruct;
 				lock (Main.lockApplicationSetting) applicationSettingStruct = Main.applicationSettingStruct;
 
-				flagBrush = new SolidBrush[4];
-				flagPen = new Pen[4];
-				setpointBrush = new SolidBrush[4];
-				setpointPen = new Pen[4];
-				channelBrush = new SolidBrush[24];
-				channelPen = new Pen[24];
-				for (Byte i = 0; i < 4; i++) {
-					flagBrush[i] = new SolidBrush(flagColor[i]);
-					flagPen[i] = new Pen(flagBrush[i], 1);
-					setpointBrush[i] = new SolidBrush(setpointColor[i]);
-					setpointPen[i] = new Pen(setpointBrush[i], 1);
-				}
-				for (Byte i = 0; i < 24; i++) {
-					channelBrush[i] = new SolidBrush(applicationSettingStruct.ChannelColor[i]);
-					channelPen[i] = new Pen(channelBrush[i], 1);
-				}
-				whitePen = new Pen(whiteBrush, 1);
-				gridPen = new Pen(gridColor, 1);
-				axisPen = new Pen(axisColor, 1);
-				backgroundPen = new Pen(chartAreaBackgroundColor, 1);
-				scrollBarContourBrush = new SolidBrush(scrollBarContour);
-				scrollBarThumbBrush = new SolidBrush(scrollBarThumb);
-				scrollBarContourPen = new Pen(scrollBarContourBrush, 1);
-				scrollBarThumbPen = new Pen(scrollBarThumbBrush, 1);
-				f = new Font(SystemFonts.DefaultFont, FontStyle.Regular);
-				backgroundBrush = new SolidBrush(backgroundColor);
-				chartAreaBackgroundBrush = new SolidBrush(chartAreaBackgroundColor);
-				gridBrush = new SolidBrush(gridColor);
-				axisBrush = new SolidBrush(axisColor);
-				foreColorBrush = new SolidBrush(foreColor);
 				chartRectangle = new Rectangle(0, 0, dStruct.pictureBox.Width, dStruct.pictureBox.Height);
 				chartAreaRectangle = new Rectangle(CHARTAREA_LEFT_PADDING, CHARTAREA_TOP_PADDING, chartRectangle.Width - CHARTAREA_LEFT_PADDING - CHARTAREA_RIGHT_PADDING,
 					chartRectangle.Height - CHARTAREA_TOP_PADDING - CHARTAREA_BOTTOM_PADDING);
@@ -216,6 +185,38 @@ namespace ArchiveViewer {
 					Interface.MessageBoxFunc(Form1.SelfRef, "Операция не может быть выполнена, неизвестная ошибка", "Внимание");
 					return 1;
 				}
+
+				SolidBrush whiteBrush = new SolidBrush(Color.White);
+				flagBrush = new SolidBrush[4];
+				flagPen = new Pen[4];
+				setpointBrush = new SolidBrush[4];
+				setpointPen = new Pen[4];
+				channelBrush = new SolidBrush[24];
+				channelPen = new Pen[24];
+				for (Byte i = 0; i < 4; i++) {
+					flagBrush[i] = new SolidBrush(flagColor[i]);
+					flagPen[i] = new Pen(flagBrush[i], 1);
+					setpointBrush[i] = new SolidBrush(setpointColor[i]);
+					setpointPen[i] = new Pen(setpointBrush[i], 1);
+				}
+				for (Byte i = 0; i < 24; i++) {
+					channelBrush[i] = new SolidBrush(applicationSettingStruct.ChannelColor[i]);
+					channelPen[i] = new Pen(channelBrush[i], 1);
+				}
+				whitePen = new Pen(whiteBrush, 1);
+				gridPen = new Pen(gridColor, 1);
+				axisPen = new Pen(axisColor, 1);
+				backgroundPen = new Pen(chartAreaBackgroundColor, 1);
+				scrollBarContourBrush = new SolidBrush(scrollBarContour);
+				scrollBarThumbBrush = new SolidBrush(scrollBarThumb);
+				scrollBarContourPen = new Pen(scrollBarContourBrush, 1);
+				scrollBarThumbPen = new Pen(scrollBarThumbBrush, 1);
+				f = new Font(SystemFonts.DefaultFont, FontStyle.Regular);
+				backgroundBrush = new SolidBrush(backgroundColor);
+				chartAreaBackgroundBrush = new SolidBrush(chartAreaBackgroundColor);
+				gridBrush = new SolidBrush(gridColor);
+				axisBrush = new SolidBrush(axisColor);
+				foreColorBrush = new SolidBrush(foreColor);
 				
 
 				//Закрашивание квадрата графика цветом фона
@@ -966,7 +967,7 @@ namespace ArchiveViewer {
 					viewXMax = viewXMin.AddSeconds(CHARTAREA_MIN_WIDTH * Main.archiveStruct.Interval);
 				else {
 					viewXMax = Main.archiveStruct.DateTime[Main.archiveStruct.DateTime.Length - 1];
-					viewXMin = viewXMax.Subtract(TimeSpan.FromSeconds(chartArea.Width * Main.archiveStruct.Interval));
+					viewXMin = viewXMax.Subtract(TimeSpan.FromSeconds(CHARTAREA_MIN_WIDTH * Main.archiveStruct.Interval));
 				}
 				lock (Main.lockChartArchiveParametrs) {
 					Main.newXMax = viewXMax;
@@ -1222,7 +1223,7 @@ namespace ArchiveViewer {
 						Bitmap curBitmap;
 						Graphics g;
 						try {
-							curBitmap = (Bitmap)chartBitmap.Clone();
+							lock (lockChart) curBitmap = (Bitmap)chartBitmap.Clone();
 							g = Graphics.FromImage(curBitmap);
 						}
 						catch (OutOfMemoryException) {

@@ -703,6 +703,8 @@ namespace ArchiveViewer
                         g.FillPolygon(brush, new System.Drawing.Point[] { new System.Drawing.Point(0, 7), new System.Drawing.Point(0, 13), new System.Drawing.Point(3, 10) });
                         g.FillPolygon(brush, new System.Drawing.Point[] { new System.Drawing.Point(49, 7), new System.Drawing.Point(49, 13), new System.Drawing.Point(46, 10) });
                         g.Save();
+                        g.Dispose();
+                        brush.Dispose();
                     }
                     string flag = string.Empty;
                     switch (Main.archiveStruct.StartStopFlagStructs[i].Code)

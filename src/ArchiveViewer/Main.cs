@@ -1499,7 +1499,7 @@ namespace ArchiveViewer
 			#region Если дата найдена
 			if (resultFound == 1)
 			{
-				lock (lockChartArchiveParametrs)
+				lock (lockFindParametrs)
 				{
 					findParametrsStruct.SuccessFindFlag = 1;
 					findParametrsStruct.FindResultType = 0;
@@ -2671,7 +2671,7 @@ namespace ArchiveViewer
 				}
 				else if (valueNameList[0] == "°F")
 				{
-					yTitle = "A, " + valueNameList[0];
+					yTitle = "T, " + valueNameList[0];
 				}
 				else if (valueNameList[0] == "Па" || valueNameList[0] == "кПа" || valueNameList[0] == "МПа" ||
 				         valueNameList[0] == "атм" || valueNameList[0] == "ат" || valueNameList[0] == "мб" ||

@@ -64,36 +64,6 @@ namespace ArchiveViewer
 			// Конечное время в формате числа с плавающей запятой
 			double oTimeMax = Main.archiveStruct.DateTime[valueCount - 1].ToOADate();
 			
-			// Шрифт, используемый при отрисовке
-			Font defaultFont = new Font(SystemFonts.DefaultFont, FontStyle.Regular);
-			
-			Brush backgroundColorBrush = new SolidBrush(backgroundColor);
-			Brush chartAreaBackgroundColorBrush = new SolidBrush(chartAreaBackgroundColor);
-			Brush gridColorBrush = new SolidBrush(gridColor);
-			Brush axisColorBrush = new SolidBrush(axisColor);
-			Brush foreColorBrush = new SolidBrush(foreColor);
-			
-			Brush[] flagColorBrush = new Brush[4];
-			Brush[] statusColorBrush = new Brush[5];
-			Pen[] flagColorPen = new Pen[4];
-			Pen[] statusColorPen = new Pen[5];
-			
-			for(byte i = 0; i < 4; ++i)
-			{
-				flagColorBrush[i] = new SolidBrush(Preview.flagColor[i]);
-				flagColorPen[i] = new Pen(flagColorBrush[i], 1);
-			}
-			
-			for(byte i = 0; i < 5; ++i)
-			{
-				statusColorBrush[i] = new SolidBrush(Preview.statusColor[i]);
-				statusColorPen[i] = new Pen(statusColorBrush[i], 1);
-			}
-			
-			Pen gridColorPen = new Pen(gridColorBrush, 1);
-			Pen axisColorPen = new Pen(axisColorBrush, 1);
-			Pen chartAreaBackgroundColorPen = new Pen(chartAreaBackgroundColorBrush, 1);
-			
 			previewRectangle = new Rectangle(0, 0, width, height);
 			previewAreaRectangle = new Rectangle(61, 15, previewRectangle.Width - 97, previewRectangle.Height - 80);
 			
@@ -124,6 +94,37 @@ namespace ArchiveViewer
 				Interface.MessageBoxFunc(Form1.SelfRef, "Неизвестная ошибка", "Внимание");
 				return 1;
 			}
+			
+			// Шрифт, используемый при отрисовке
+			Font defaultFont = new Font(SystemFonts.DefaultFont, FontStyle.Regular);
+			
+			Brush backgroundColorBrush = new SolidBrush(backgroundColor);
+			Brush chartAreaBackgroundColorBrush = new SolidBrush(chartAreaBackgroundColor);
+			Brush gridColorBrush = new SolidBrush(gridColor);
+			Brush axisColorBrush = new SolidBrush(axisColor);
+			Brush foreColorBrush = new SolidBrush(foreColor);
+			
+			Brush[] flagColorBrush = new Brush[4];
+			Brush[] statusColorBrush = new Brush[5];
+			Pen[] flagColorPen = new Pen[4];
+			Pen[] statusColorPen = new Pen[5];
+			
+			for(byte i = 0; i < 4; ++i)
+			{
+				flagColorBrush[i] = new SolidBrush(Preview.flagColor[i]);
+				flagColorPen[i] = new Pen(flagColorBrush[i], 1);
+			}
+			
+			for(byte i = 0; i < 5; ++i)
+			{
+				statusColorBrush[i] = new SolidBrush(Preview.statusColor[i]);
+				statusColorPen[i] = new Pen(statusColorBrush[i], 1);
+			}
+			
+			Pen gridColorPen = new Pen(gridColorBrush, 1);
+			Pen axisColorPen = new Pen(axisColorBrush, 1);
+			Pen chartAreaBackgroundColorPen = new Pen(chartAreaBackgroundColorBrush, 1);
+			
 			g.FillRectangle(backgroundColorBrush, previewRectangle);
 			g.FillRectangle(chartAreaBackgroundColorBrush, previewAreaRectangle.X, previewAreaRectangle.Y, previewAreaRectangle.Width, previewAreaRectangle.Height);
 			
@@ -361,6 +362,7 @@ namespace ArchiveViewer
 			gridColorPen.Dispose();
 			axisColorPen.Dispose();
 			chartAreaBackgroundColorPen.Dispose();
+			defaultFont.Dispose();
 			g.Dispose();
 			
 			return 0;

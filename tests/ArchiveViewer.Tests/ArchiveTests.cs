@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using ArchiveViewer;
@@ -46,11 +48,13 @@ namespace ArchiveViewer.Tests
         [Fact]
         public void ReadingErrorsAreReported()
         {
-            List<byte[]> packets = ArchiveFile.Packets(20);
+            List<byte[]> packets = ArchiveFile.Packets(50);
             packets[5] = packets[5].Take(packets[5].Length - 1).Concat(new byte[] { (byte)~packets[5].Last() }).ToArray();
             packets.Insert(8, new byte[] { 1, 2, 3 });
             packets.Insert(12, ArchiveFile.SetPoints(new byte[] { 0 }));
-            List<string> errors = AppHost.OpenArchive(ArchiveFile.Write("errors.arc", packets));
+            string path = ArchiveFile.Write("errors.arc", packets);
+            List<string> errors = AppHost.OpenArchive(path);
+            Assert.EndsWith(" (" + (new FileInfo(path).Length / 1024.0).ToString("F2", CultureInfo.InvariantCulture) + " Кб)", AppHost.OnUi(() => Form2.SelfRef.Controls.OfType<Label>().First(l => l.Text.StartsWith("Файл: ")).Text)); // between 1 and 2 Кб
             AppHost.OnUi(() => Form2.SelfRef.Close());
 
             Assert.Contains(errors, e => e.StartsWith("E002|") && e.EndsWith("Некорректный пакет данных"));

@@ -68,6 +68,15 @@ namespace ArchiveViewer.Tests
             Assert.Equal(new[] { 10f, 20f }, cursorData.Select(c => c.Value[0]).ToArray());
             Assert.Equal(15.0, intervalData.Mean[0]);
             Assert.Equal(new[] { 10f, 20f }, new[] { intervalData.Min[0], intervalData.Max[0] });
+
+            // zoomed in near its end, an archive of a little more than the chart's least width keeps that width
+            AppHost.Chart(ArchiveFile.Write("zoomend.arc", ArchiveFile.Packets(1000)));
+            first = Main.currentXMin;
+            last = Main.currentXMax;
+            AppHost.OnUi(() => Form1.SelfRef.toolStripButton7.PerformClick());
+            AppHost.WaitFor(() => Main.currentXMin != first, "the zoom near the end");
+            Assert.Equal(last.AddSeconds(-Graph.CHARTAREA_MIN_WIDTH), Main.currentXMin);
+            AppHost.OnUi(() => Form1.SelfRef.toolStripButton12.PerformClick());
         }
 
         [Fact]
@@ -89,6 +98,15 @@ namespace ArchiveViewer.Tests
             Main.Proccessing(t[0], t[5], 1, 3, out start, out stop, out values, out setpoints, out flags);
             Assert.Equal(new float[] { 0.2f, 0.1f }, values[0].Take(2).Select(v => (float)Math.Round(v.Value, 3)).ToArray()); // max then min
             Assert.Contains(values[0], v => v.EmptyFlag == 1); // a pixel interval in the gap
+
+            Main.archiveStruct.ChannelStructs[0].ValueName = "°F"; // the axis title of one unit
+            byte[] enabled = new byte[24];
+            enabled[0] = 1;
+            byte normalization;
+            string yTitle;
+            float axisMax, axisMin;
+            Main.CheckChannelParametrs(enabled, out normalization, out yTitle, out axisMax, out axisMin);
+            Assert.Equal("T, °F", yTitle);
         }
 
         [Fact]

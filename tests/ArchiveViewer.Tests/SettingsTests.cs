@@ -58,10 +58,19 @@ namespace ArchiveViewer.Tests
         [Fact]
         public void DamagedSettingsFallBackToDefaults()
         {
+            Main.ApplicationSettingStruct setting;
+            lock (Main.lockApplicationSetting)
+            {
+                setting = Main.applicationSettingStruct;
+            }
+            setting.PreviewPrintFormLocationX = 43;
+            setting.FindType = 0;
+            setting.UserProtocolElementList = new List<Print.UserProtocolElementStruct>();
+            FileIO.WriteApplicationSettingThread(setting);
             string[] lines = File.ReadAllLines(AppHost.SettingsPath);
-            lines[3] = ((char)(lines[3][0] ^ 3)).ToString(); // an invalid scale mode that leaves the CRC as it was
+            lines[60] = ((char)(lines[60][0] ^ 3)).ToString(); // an invalid find type, late in the file, that leaves the CRC as it was
             File.WriteAllLines(AppHost.SettingsPath, lines);
-            ReadBack();
+            Assert.Equal(0, ReadBack().PreviewPrintFormLocationX);
             Assert.Contains("некорректное значение", AppHost.WaitMessages()[0]);
 
             File.WriteAllText(AppHost.SettingsPath, "garbage");
